@@ -1,0 +1,8 @@
+namespace FTM.Media.Views
+{
+    public interface IFixMediaDialog
+    {
+        void FixScrewedUpMedia();
+        void CloseDialog(string message = "");
+    }
+}

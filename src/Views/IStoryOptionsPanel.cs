@@ -1,0 +1,7 @@
+namespace FTM.Media.Views
+{
+    public interface IStoryOptionsPanel
+    {
+        void InitView();
+    }
+}

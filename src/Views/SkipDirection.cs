@@ -1,0 +1,9 @@
+namespace FTM.Media.Views
+{
+    public enum SkipDirection
+    {
+        None,
+        Next,
+        Previous,
+    }
+}

@@ -1,0 +1,8 @@
+namespace FTM.Media.Views
+{
+    public enum SortOrder
+    {
+        Auto = 0,
+        Current = 1,
+    }
+}

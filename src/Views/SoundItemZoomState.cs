@@ -1,0 +1,10 @@
+namespace FTM.Media.Views
+{
+    public enum SoundItemZoomState
+    {
+        Zooming,
+        Zoomed,
+        UnZooming,
+        UnZoomed
+    }
+}

@@ -1,0 +1,12 @@
+namespace FTM.Media.Views
+{
+    public enum ZoomAnimatorState
+    {
+        Began,
+        Paused,
+        Resumed,
+        Stopped,
+        Reset,
+        Completed
+    }
+}
