@@ -5,6 +5,7 @@
  */
 using FTM.Shared;
 using FTM.Shared.Controls.ImageProcessing;
+using ImageUtils = FTM.Shared.Controls.ImageProcessing.ImageUtils;
 using MyFamily.Shared.Interfaces;
 using System;
 using System.IO;

@@ -24,7 +24,7 @@ namespace FTM.Media
         /// If we cannot get the ownership lock we give the exisiting media tag controller the
         /// option of responding with some approch other than being closed.
         /// </summary>
-        MediaViewerHostResponse ApproveChanges(MyFamily.Shared.Interfaces.IMedia media, FTM.Shared.Commands.FTMCommand mediaChangesCommand);
+        MediaViewerHostResponse ApproveChanges(TaldaTor.Shared.Interfaces.IMedia media, FTM.Shared.Commands.FTMCommand mediaChangesCommand);
     }
 
     /// <summary>

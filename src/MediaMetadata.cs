@@ -61,6 +61,10 @@ namespace FTM.Media
             {
                 // Files in other formats skip decoding entirely.
                 if (IsValidImage(filename))
+                    ReadFrameMetadata();
+
+                // Its own method, so that where WPF is missing the failure comes inside this try.
+                void ReadFrameMetadata()
                 {
                     // The file is opened read-only. With BitmapCacheOption.None the decoder reads
                     // from this stream on demand, so the metadata must be read before the using

@@ -12,12 +12,14 @@ using FTM.Media.Views;
 using FTM.Shared;
 using FTM.Shared.Configuration.V3;
 using FTM.Shared.Controls.ImageProcessing;
+using ImageUtils = FTM.Shared.Controls.ImageProcessing.ImageUtils;
 using FTM.Shared.Services;
 using Microsoft.Practices.SmartClient.Library;
 using Microsoft.Practices.SmartClient.Library.Commands;
 using TaldaTor.Shared.Interfaces;
 using System.IO;
 using FTM.Media.Views.Helpers;
+using FTM.Media.Views.ScanMedia;
 
 namespace FTM.Media
 {
@@ -228,6 +230,9 @@ namespace FTM.Media
             mediaController.State["SelectedMedia"] = activeWorkItem.State["SelectedMedia"];
             mediaController.State["SelectedMediaDirectory"] = activeWorkItem.State["SelectedMediaDirectory"];
             mediaController.State["FindMediaDialogHideTapFiles"] = activeWorkItem.State["FindMediaDialogHideTapFiles"];
+            mediaController.State["FindMediaDialogAddMediaEnabled"] = activeWorkItem.State["FindMediaDialogAddMediaEnabled"];
+            mediaController.State["FindMediaDialogPickImageMode"] = activeWorkItem.State["FindMediaDialogPickImageMode"];
+            mediaController.State["MediaAllowMultiple"] = activeWorkItem.State["MediaAllowMultiple"];
 
             mediaController.Run();
 
@@ -298,6 +303,7 @@ namespace FTM.Media
 
             var ulController = activeWorkItem.WorkItems.AddNew<ControlledWorkItem<UnlinkMediaController>>();
             ulController.State["SelectedMediaContainer"] = activeWorkItem.State["SelectedMediaContainer"];
+            ulController.State["MediaSupressWarnings"] = activeWorkItem.State["MediaSupressWarnings"];
 
             ulController.State["SelectedMedia"] = activeWorkItem.State["SelectedMedia"];
             ulController.Run();
@@ -314,6 +320,7 @@ namespace FTM.Media
             ulController.State["SelectedMediaContainer"] = activeWorkItem.State["SelectedMediaContainer"];
 
             ulController.State["MediaLinksCollection"] = activeWorkItem.State["MediaLinksCollection"];
+            ulController.State["MediaDeleteItems"] = activeWorkItem.State["MediaDeleteItems"];
             ulController.State["SelectedMedia"] = activeWorkItem.State["SelectedMedia"];
             ulController.Run();
             ulController.Terminate();
@@ -432,6 +439,7 @@ namespace FTM.Media
             viewController.State["SelectedMedia"] = activeWorkItem.State["SelectedMedia"];
             viewController.State["WorkFlow"] = activeWorkItem.State["WorkFlow"];
             viewController.State["MediaCropToolEnabled"] = activeWorkItem.State["MediaCropToolEnabled"];
+            viewController.State["MediaAllowLinking"] = activeWorkItem.State["MediaAllowLinking"];
             viewController.State["SelectedMediaContainer"] = activeWorkItem.State["SelectedMediaContainer"];
 
             viewController.Run();

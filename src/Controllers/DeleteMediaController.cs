@@ -177,6 +177,7 @@ namespace FTM.Media.Controllers
         {
             _cts.Cancel();
         }
+        protected void DeleteItems(IMediaContainer mediaContainer, IList<IMedia> mediaList) => DeleteItems(mediaContainer, mediaList, false);
         protected void DeleteItems(IMediaContainer mediaContainer, IList<IMedia> mediaList, bool recycleItems)
         {
             if (mediaList != null && mediaList.Count > 0)

@@ -1,4 +1,3 @@
-using FTM.Media.Utils;
 using Microsoft.Practices.CompositeUI.Utility;
 using System;
 using System.Diagnostics;

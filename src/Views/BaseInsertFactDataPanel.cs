@@ -289,8 +289,8 @@ namespace FTM.Media.Views
             resources.ApplyResources(this.listView1, "listView1");
             this.listView1.FullRowSelect = true;
             this.listView1.Groups.AddRange(new System.Windows.Forms.ListViewGroup[] {
-            ((System.Windows.Forms.ListViewGroup)(resources.GetObject("listView1.Groups"))),
-            ((System.Windows.Forms.ListViewGroup)(resources.GetObject("listView1.Groups1")))});
+            new System.Windows.Forms.ListViewGroup(resources.GetString("listView1.Groups")),
+            new System.Windows.Forms.ListViewGroup(resources.GetString("listView1.Groups1"))});
             this.listView1.HeaderStyle = System.Windows.Forms.ColumnHeaderStyle.None;
             this.listView1.HideSelection = false;
             this.listView1.MultiSelect = false;

@@ -641,7 +641,7 @@ namespace FTM.Media.Views
             // 
             // _historicalWeatherImageList
             // 
-            this._historicalWeatherImageList.ImageStream = (ImageListStreamer)resources.GetObject("_historicalWeatherImageList.ImageStream");
+            this._historicalWeatherImageList.Images.AddRange(new Image[] { (Image)resources.GetObject("_historicalWeatherImageList.Images"), (Image)resources.GetObject("_historicalWeatherImageList.Images1") });
             this._historicalWeatherImageList.TransparentColor = Color.Transparent;
             this._historicalWeatherImageList.Images.SetKeyName(0, "Add_HistoricalWeather.png");
             this._historicalWeatherImageList.Images.SetKeyName(1, "Remove_HistoricalWeather.png");

@@ -458,7 +458,7 @@ namespace FTM.Media.Views
 
                 case MediaListFilterType.LinkedPerson:
                 case MediaListFilterType.ImmediateFamily:
-                    getMediaTask = _dialogPresenter.GetMediaByLinkedPerson(selectedItem as MyFamily.Shared.Interfaces.IPerson, mediaFileFilter);
+                    getMediaTask = _dialogPresenter.GetMediaByLinkedPerson(selectedItem as TaldaTor.Shared.Interfaces.IPerson, mediaFileFilter);
                     break;
 
                 default:

@@ -40,8 +40,8 @@ namespace FTM.Media.Views {
             if (PickImageMode) {
                 this.WorkItem.State["FindMediaDialogPickedImages"] = this._findDialog.PickedImages;
             }else {
-                if(this._findDialog.SelectedMedia != null) {
-                    this.WorkItem.RootWorkItem.State["LastMediaLinked"] = this._findDialog.SelectedMedia;
+                if(this._findDialog.SelectedMedia?.Count > 0) {
+                    this.WorkItem.RootWorkItem.State["LastMediaLinked"] = this._findDialog.SelectedMedia[0];
                 }
             }
         }

@@ -149,6 +149,18 @@ namespace FTM.Media.Views {
             }
         }
 
+        internal Task<int> GetPersonList() {
+            if (this._personList != null) {
+                return Task.Factory.StartNew(() => this._personList.Count, CancellationToken.None, TaskCreationOptions.None, TaskScheduler.Default);
+            }
+            else {
+                return ((IFtmPersonManager)this.DataService.People).GetSortedByName().IgnoreExceptions().ContinueWith<int>((task) => {
+                        this._personList = task.Result;
+                        return this._personList.Count;
+                    }, TaskContinuationOptions.OnlyOnRanToCompletion);
+            }
+        }
+
         internal Task<int> GetImmediateFamily() {
             if (this._familyList != null) {
                 return Task.Factory.StartNew(() => this._familyList.Count, CancellationToken.None, TaskCreationOptions.None, TaskScheduler.Default);

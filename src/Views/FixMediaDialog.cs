@@ -19,6 +19,7 @@ using Microsoft.Practices.ObjectBuilder;
 using FTM.Services;
 using FTM.Shared.Controls;
 using FTM.Shared.Controls.ImageProcessing;
+using ImageUtils = FTM.Shared.Controls.ImageProcessing.ImageUtils;
 using FTM.Data;
 using TaldaTor.Shared.Data;
 using WebServiceProxies.API3.ServiceProvider;

@@ -28,7 +28,7 @@ namespace FTM.Media.Views
 			mediaView.ContextMenuOptions = FTM.Media.Views.MenuOptions.Add | FTM.Media.Views.MenuOptions.Edit | FTM.Media.Views.MenuOptions.Categorize | FTM.Media.Views.MenuOptions.Print | FTM.Media.Views.MenuOptions.LinkTo;
 			resources.ApplyResources(mediaView, "mediaView");
 			mediaView.IgnoreSavedMediaSize = false;
-			mediaView.ImageSize = FTM.Shared.MediaSize.Medium;
+			mediaView.ImageSize = FTM.Media.Views.MediaSize.Medium;
 			mediaView.IsCollectionView = false;
 			mediaView.MultipleSelect = false;
 			mediaView.Name = "mediaView";

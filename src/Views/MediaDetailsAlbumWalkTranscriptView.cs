@@ -107,10 +107,10 @@ namespace FTM.Media.Views
 			_textBoxTranscript.Text = _viewPresenter.Metadata.CitationText;
 		}
 
-		public void PreferencesChanged(ProgramSettingsInfoChanged.SettingsChanged info)
+		public void PreferencesChanged(FTM.UI.Common.ProgramSettingsInfoChanged.SettingsChanged info)
 		{
 			// toggle display for prefer light background setting
-			if (info.HasFlag(ProgramSettingsInfoChanged.SettingsChanged.BackgroundColorTheme))
+			if (info.HasFlag(FTM.UI.Common.ProgramSettingsInfoChanged.SettingsChanged.BackgroundColorTheme))
 			{
 				SetDisplayColors();
 			}

@@ -14,14 +14,14 @@ using Microsoft.Practices.CompositeUI.EventBroker;
 using Microsoft.Practices.SmartClient.Library;
 using MyFamily.Shared;
 using System;
-using IDataService = MyFamily.Shared.Interfaces.IDataService;
+using IDataService = TaldaTor.Shared.Interfaces.IDataService;
 
 namespace FTM.Media.Views
 {
 	public class MediaDetailsAlbumWalkTranscriptViewPresenter : Presenter<IMediaDetailsAlbumWalkTranscriptView>
 	{
 		[EventSubscription("ProgramSettingsChanged", ThreadOption.UserInterface)]
-		public void OnProgramSettingsChanged(object sender, EventArgs<ProgramSettingsInfoChanged.SettingsChanged> args)
+		public void OnProgramSettingsChanged(object sender, EventArgs<FTM.UI.Common.ProgramSettingsInfoChanged.SettingsChanged> args)
 		{
 			View.PreferencesChanged(args.Data);
 		}

@@ -5,7 +5,7 @@ using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.ComponentModel;
 using System.Linq;
-using CDP = MyFamily.Shared.CustomDataProviders;
+using CDP = TaldaTor.Shared.CustomDataProviders;
 using MyFamily.Shared.Interfaces;
 using MyFamily.Shared.Data;
 using MyFamily.Shared;

@@ -18,7 +18,7 @@ using FTM.Media.Views.Internal;
 using FTM.Shared;
 using FTM.Shared.Controls;
 using FTM.Shared.Libs;
-using FTM.Shared.Utils;
+using static FTM.Shared.Utils;
 using Microsoft.Practices.CompositeUI.BlockServices;
 using Microsoft.Practices.CompositeUI.SmartParts;
 using Microsoft.Practices.ObjectBuilder;

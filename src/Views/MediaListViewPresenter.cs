@@ -15,7 +15,7 @@ using FTM.UI.Common.ProgramSettingsInfoChanged;
 using FTM.Connectivity;
 
 using FTM.Shared;
-using FTM.Shared.Utils;
+using static FTM.Shared.Utils;
 using FTM.Shared.AlbumWalk;
 using MyFamily.Shared.Interfaces;
 using FTM.Shared.Services;

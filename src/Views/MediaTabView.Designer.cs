@@ -347,13 +347,13 @@ namespace FTM.Media.Views
             this.mediaListView.AllowDuplicates = false;
             this.mediaListView.AllowEdit = true;
             this.mediaListView.AllowViewDetails = true;
-            this.mediaListView.ContextMenuOptions = ((FTM.MenuOptions)((((FTM.MenuOptions.Add | FTM.MenuOptions.Edit) 
-            | FTM.MenuOptions.Categorize) 
-            | FTM.MenuOptions.Print) 
-            | FTM.MenuOptions.LinkTo));
+            this.mediaListView.ContextMenuOptions = ((FTM.Media.Views.MenuOptions)((((FTM.Media.Views.MenuOptions.Add | FTM.Media.Views.MenuOptions.Edit) 
+            | FTM.Media.Views.MenuOptions.Categorize) 
+            | FTM.Media.Views.MenuOptions.Print) 
+            | FTM.Media.Views.MenuOptions.LinkTo));
             resources.ApplyResources(this.mediaListView, "mediaListView");
             this.mediaListView.IgnoreSavedMediaSize = false;
-            this.mediaListView.ImageSize = FTM.MediaSize.Medium;
+            this.mediaListView.ImageSize = FTM.Media.Views.MediaSize.Medium;
             this.mediaListView.IsCollectionView = false;
             this.mediaListView.MultipleSelect = true;
             this.mediaListView.Name = "mediaListView";
@@ -364,7 +364,7 @@ namespace FTM.Media.Views
             this.mediaListView.ShowToolTips = true;
             this.mediaListView.ShowUsageInsteadOfUnlink = false;
             this.mediaListView.SelectedItemsChanged += new System.EventHandler<FTM.Shared.MediaEventArgs>(this.mediaListView_SelectedItemsChanged);
-            this.mediaListView.ThumbnailSizeChanged += new System.EventHandler<FTM.Shared.EventArgs<FTM.MediaSize>>(this.mediaListView_ThumbnailSizeChanged);
+            this.mediaListView.ThumbnailSizeChanged += new System.EventHandler<FTM.Shared.EventArgs<FTM.Media.Views.MediaSize>>(this.mediaListView_ThumbnailSizeChanged);
             this.mediaListView.MouseEnter += new System.EventHandler(this.mediaListView_MouseEnter);
             // 
             // MediaTabView

@@ -190,9 +190,9 @@ namespace FTM.Media.Views
             sizeTrackBar.Value = (int)size;
         }
 
-        public void PreferencesChanged(ProgramSettingsInfoChanged.SettingsChanged settings)
+        public void PreferencesChanged(FTM.UI.Common.ProgramSettingsInfoChanged.SettingsChanged settings)
         {
-            if ((settings & ProgramSettingsInfoChanged.SettingsChanged.Colors) != 0)
+            if ((settings & FTM.UI.Common.ProgramSettingsInfoChanged.SettingsChanged.Colors) != 0)
                 UpdateColors();
 
             this.UpdateToolbar();

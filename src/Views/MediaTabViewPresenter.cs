@@ -229,7 +229,7 @@ namespace FTM.Media.Views {
 		#region PreferencesChanged
 
 		[EventSubscription("ProgramSettingsChanged", ThreadOption.UserInterface)]
-		public void OnProgramSettingsChanged(object sender, EventArgs<ProgramSettingsInfoChanged.SettingsChanged> args) {
+		public void OnProgramSettingsChanged(object sender, EventArgs<FTM.UI.Common.ProgramSettingsInfoChanged.SettingsChanged> args) {
 			View.PreferencesChanged(args.Data);
 		}
 

@@ -494,11 +494,11 @@ namespace FTM.Media.Views {
         }
         #endregion
 
-        public void PreferencesChanged(ProgramSettingsInfoChanged.SettingsChanged info) {
-            if ((info & ProgramSettingsInfoChanged.SettingsChanged.Colors) != 0)
+        public void PreferencesChanged(FTM.UI.Common.ProgramSettingsInfoChanged.SettingsChanged info) {
+            if ((info & FTM.UI.Common.ProgramSettingsInfoChanged.SettingsChanged.Colors) != 0)
                 SetDisplayColors();
 
-            if ((info & ProgramSettingsInfoChanged.SettingsChanged.ReadOnlyChanged) != 0) {
+            if ((info & FTM.UI.Common.ProgramSettingsInfoChanged.SettingsChanged.ReadOnlyChanged) != 0) {
                 var dataService = _presenter.WorkItem.Services.Get<IDataService>();
                 if (dataService != null)
                     _ = ((FTM.Data.NextDB.IDbManagersProvider)((FTM.Data.DataManager)dataService).NextDB).IsPrivitized;

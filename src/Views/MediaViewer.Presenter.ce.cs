@@ -182,7 +182,7 @@ namespace FTM.Media.Views
         }
 
         [EventSubscription(EventTopicNames.ProgramSettingsChanged, ThreadOption.UserInterface)]
-        public void OnProgramSettingsChanged(object sender, EventArgs<ProgramSettingsInfoChanged.SettingsChanged> args)
+        public void OnProgramSettingsChanged(object sender, EventArgs<FTM.UI.Common.ProgramSettingsInfoChanged.SettingsChanged> args)
         {
             View.PreferencesChanged(args.Data);
         }

@@ -2,7 +2,7 @@ using FTM.Data;
 using FTM.Data.Commands.CommandCreators;
 using FTM.Data.Commands.Media;
 using FTM.Shared;
-using FTM.Shared.Utils;
+using static FTM.Shared.Utils;
 using FTM.UI.Common;
 using TaldaTor.Shared.Interfaces;
 using System;
@@ -184,10 +184,10 @@ namespace FTM.Media.Views
             InstrumentationTracer.TraceEvent(System.Diagnostics.TraceEventType.Information, 3, "Media.Print", null);
 
             // push the media to this work item so that whatever opens it can get it
-            WorkItem.RootWorkItem.State["SelectedMedia"] = Media;
+            WorkItem.RootWorkItem.State["SelectedMedia"] = new List<IMedia> { Media };
 
             // execute the task of printing the media item report
-            WorkItem.RootWorkItem.Commands["MediaPrintMediaItemReport"].Execute();
+            WorkItem.RootWorkItem.Commands["MediaPrintMediaReport"].Execute();
         }
 
         internal void UpdateMedia(string caption, string description, string date, bool isPrivate, string watermarkName, bool refresh, IEnumerable<Shared.Commands.FTMCommand> mediaChanges)

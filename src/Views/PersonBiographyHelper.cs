@@ -432,7 +432,7 @@ namespace FTM.Media.Views
             var retVal = new List<FormattableDataObject>();
             if (siblings != null && siblings.Count() > 1)
             {
-                retVal.Add(new FormattableDataObject($"{string.Format(GlobalStrings.BioSentenceHad, (person.Sex == MyFamily.Shared.Interfaces.Sex.Male ? GlobalStrings.BioSentenceHeUpper : person.Sex == MyFamily.Shared.Interfaces.Sex.Female ? GlobalStrings.BioSentenceSheUpper : person.Name?.FullNameReversed))}"));
+                retVal.Add(new FormattableDataObject($"{string.Format(GlobalStrings.BioSentenceHad, (person.Sex == TaldaTor.Shared.Interfaces.Sex.Male ? GlobalStrings.BioSentenceHeUpper : person.Sex == TaldaTor.Shared.Interfaces.Sex.Female ? GlobalStrings.BioSentenceSheUpper : person.Name?.FullNameReversed))}"));
 
                 InsertableDataItem dataItem = new InsertableDataItem
                 {

@@ -19,6 +19,7 @@ using FTM.Shared.Controls.File;
 using Microsoft.Practices.ObjectBuilder;
 using Microsoft.Practices.CompositeUI.SmartParts;
 using Microsoft.Practices.SmartClient.Library.Workspaces;
+using VELBELIO.Media.Views;
 
 namespace FTM.Media.Views
 {
@@ -426,7 +427,7 @@ namespace FTM.Media.Views
             if (dataGridView.CurrentCell.ColumnIndex == CellItemAttach) {
                 (args.Control as ComboBox).SelectedIndexChanged += (s, e) => {
                     var item = dataGridView.CurrentRow.DataBoundItem as MissingMediaItem;
-                    item.CopyType = ((ComboBox)s).SelectedIndex == 0 ? MediaCopyType.Move : MediaCopyType.Copy;
+                    item.CopyType = ((ComboBox)s).SelectedIndex == 0 ? MediaCopyType.Copy : MediaCopyType.Link;
                     // give the datagrid back its focus
                     dataGridView.Select();
                 };

@@ -188,7 +188,7 @@ namespace FTM.Media.Views
 
                     // The copy command below runs with CopyMediaFilesDefault forced on. The user's
                     // value is saved here and written back after the loop.
-                    bool originalCopyMediaFilesDefaultSettingValue = Settings.Default.CopyMediaFilesDefault;
+                    bool originalCopyMediaFilesDefaultSettingValue = FTM.Shared.Settings.Default.CopyMediaFilesDefault;
 
                     double percentDone = 0;
                     // A command scope built from the checked media encloses the whole loop. It is
@@ -228,12 +228,12 @@ namespace FTM.Media.Views
                                     // SelectedMediaFiles and writes back the resulting paths. The
                                     // first returned path becomes the file to link; if none comes
                                     // back, mediaFileName stays null.
-                                    if (currentMissingMediaItem.CopyType == MissingMediaCopyType.All)
+                                    if (currentMissingMediaItem.CopyType == MediaCopyType.Copy)
                                     {
                                         errorList.Clear();
                                         errorList.Add(mediaFileName);
                                         mediaFileName = null;
-                                        Settings.Default.CopyMediaFilesDefault = true;
+                                        FTM.Shared.Settings.Default.CopyMediaFilesDefault = true;
                                         using (new VolatileState(WorkItem.State))
                                         {
                                             WorkItem.State["SelectedMediaFiles"] = errorList;
@@ -308,7 +308,7 @@ namespace FTM.Media.Views
                             }
                         }
                     }
-                    Settings.Default.CopyMediaFilesDefault = originalCopyMediaFilesDefaultSettingValue;
+                    FTM.Shared.Settings.Default.CopyMediaFilesDefault = originalCopyMediaFilesDefaultSettingValue;
                 }, _updateMissingMediaCancellationToken.Token);
 
             return task;

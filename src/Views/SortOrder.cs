@@ -4,5 +4,6 @@ namespace FTM.Media.Views
     {
         Auto = 0,
         Current = 1,
+        Unsorted = 2,
     }
 }

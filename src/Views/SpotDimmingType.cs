@@ -7,5 +7,9 @@ namespace FTM.Media.Views
         MiddleSpot, // This spot is one of the middle spots
         LastSpot,   // The spot is the last spot of multiple spots
         SingleSpot, // There is only one spot
+        WholeSpot = SingleSpot,
+        RightBottomSpot = FirstSpot,
+        LeftBottomSpot = MiddleSpot,
+        LeftTopSpot = LastSpot,
     }
 }

@@ -114,7 +114,7 @@ namespace FTM.Media.Views
                 ipp.IncludeAllSpouses = this.bioPanelOptions1.checkBoxIncludeAllSpouses.Checked;
                 ipp.IncludeChildren = this.bioPanelOptions1.checkBoxIncludeChildren.Checked;
                 ipp.IncludeHistoricalWeather = this.bioPanelOptions1.checkBoxIncludeHistoricalWeather.Checked;
-                FormattableDataObject fdo = ipp.AutoSmartStory;
+                var fdo = ipp.AutoSmartStory;
                 _presenter.SendObjectToTxTextEditor(fdo);
             }
         }

@@ -16,7 +16,7 @@ using Microsoft.Practices.SmartClient.Library;
 using MyFamily.Shared;
 using MyFamily.Shared.Data;
 using MyFamily.Shared.Interfaces;
-using HistoricalWeatherManager = MyFamily.Shared.HistoricalWeather.IHistoricalWeatherManager;
+using HistoricalWeatherManager = TaldaTor.Shared.HistoricalWeather.IHistoricalWeatherManager;
 
 namespace FTM.Media.Views
 {
@@ -52,11 +52,11 @@ namespace FTM.Media.Views
 		}
 
 		[EventSubscription("ProgramSettingsChanged", ThreadOption.UserInterface)]
-		public void HandleProgramSettingsChanged(object sender, EventArgs<ProgramSettingsInfoChanged.SettingsChanged> e)
+		public void HandleProgramSettingsChanged(object sender, EventArgs<FTM.UI.Common.ProgramSettingsInfoChanged.SettingsChanged> e)
 		{
 			// The view is rebuilt only when the Units bit is among the changed settings and the
 			// data is not read-only.
-			if ((e.Data & ProgramSettingsInfoChanged.SettingsChanged.Units) != 0 && !WorkItem.Services.Get<IDataService>().IsReadOnly)
+			if ((e.Data & FTM.UI.Common.ProgramSettingsInfoChanged.SettingsChanged.Units) != 0 && !WorkItem.Services.Get<IDataService>().IsReadOnly)
 				View.InitView();
 		}
 

@@ -15,6 +15,7 @@ namespace FTM.Media.Views.Internal {
 
     using FTM.Shared;
     using FTM.Shared.Controls.ImageProcessing;
+    using ImageUtils = FTM.Shared.Controls.ImageProcessing.ImageUtils;
 
     using TaldaTor.Shared.Interfaces;
 

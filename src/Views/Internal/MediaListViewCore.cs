@@ -11,6 +11,7 @@ using System.Windows.Forms;
 using FTM.Media.Views.Helpers;
 using FTM.Shared;
 using FTM.Shared.Controls.ImageProcessing;
+using ImageUtils = FTM.Shared.Controls.ImageProcessing.ImageUtils;
 using FTM.Shared.Log;
 using MyFamily.Shared.Interfaces;
 

@@ -12,6 +12,7 @@ using System.Drawing;
 
 namespace System.Windows.Forms
 {
+    using Point = System.Drawing.Point;
 /// <summary>
 ///	Provides drag-and-drop image support for the current drop target.
 /// </summary>

@@ -8,6 +8,7 @@ using System;
 using System.ComponentModel;
 using System.Threading.Tasks;
 using System.Windows.Forms;
+using FTM.Media;
 
 namespace VELBELIO.Media.Views
 {

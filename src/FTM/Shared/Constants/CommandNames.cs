@@ -1,0 +1,7 @@
+namespace FTM.Shared.Constants
+{
+    public class CommandNames
+    {
+        public const string MediaOpenMedia = "MediaOpenMedia";
+    }
+}

@@ -1,0 +1,6 @@
+namespace FTM.Shared.Constants
+{
+    public class WorkspaceNames
+    {
+    }
+}

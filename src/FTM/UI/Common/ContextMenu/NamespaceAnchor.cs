@@ -1,0 +1,7 @@
+// Keeps this namespace, which the module imports, in the program.
+namespace FTM.UI.Common.ContextMenu
+{
+    internal static class NamespaceAnchor
+    {
+    }
+}

@@ -1,0 +1,7 @@
+namespace MPEG4
+{
+    public interface IMPEG4TrackInfo : IMPEG4Info
+    {
+        MPEG4TrackType TrackType { get; }
+    }
+}

@@ -1,0 +1,9 @@
+namespace MPEG4
+{
+    public enum MPEG4TrackType
+    {
+        Video,
+        Audio,
+        Custom
+    }
+}

@@ -1,0 +1,9 @@
+namespace SharedFTMSecure
+{
+    public enum HashStandard
+    {
+        SHA1,
+        SHA256,
+        SHA512
+    }
+}

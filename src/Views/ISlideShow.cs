@@ -1,0 +1,6 @@
+namespace FTM.Media.Views
+{
+    public interface ISlideShow
+    {
+    }
+}

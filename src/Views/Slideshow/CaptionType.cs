@@ -1,0 +1,10 @@
+namespace FTM.Media.Views.Slideshow
+{
+    public enum CaptionType
+    {
+        None,
+        Caption,
+        Filename,
+        CaptionOrFilename
+    }
+}

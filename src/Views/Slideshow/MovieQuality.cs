@@ -1,0 +1,8 @@
+namespace FTM.Media.Views.Slideshow
+{
+    public enum MovieQuality
+    {
+        Low,
+        High
+    }
+}
