@@ -602,7 +602,6 @@ namespace FTM.Media.Views.Internal
 
           var row = new DataGridViewRow();
           row.Height = CellSize;
-          row.Selected = false;
           Rows.Add(row);
 
           if (rowCount - numberOfOldRows > 1)
