@@ -1,4 +1,6 @@
 // The start: does the host's part for the media module and shows the shell window.
+[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("FTM.Media.Tests")]
+
 namespace FTM.Media
 {
     using System;
@@ -51,6 +53,7 @@ namespace FTM.Media
             data.HistoricalWeather = root.Services.Add<IHistoricalWeatherManager>(new HistoricalWeatherManager());
             root.Workspaces.Add(new WindowWorkspace(), "ModalWindows");
             root.LoadModule(typeof(Module));
+            root.Items.AddNew<ShellCommands>();
             return root;
         }
     }

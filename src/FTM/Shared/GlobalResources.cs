@@ -11,10 +11,10 @@ namespace FTM.Shared
             using (var g = Graphics.FromImage(bmp))
             {
                 g.Clear(Color.Transparent);
+                g.FillRectangle(Brushes.WhiteSmoke, 0, 0, size - 1, size - 1);
+                g.DrawRectangle(Pens.Gray, 0, 0, size - 1, size - 1);
                 if (name == nameof(media_missing))
                 {
-                    g.FillRectangle(Brushes.WhiteSmoke, 0, 0, size - 1, size - 1);
-                    g.DrawRectangle(Pens.Gray, 0, 0, size - 1, size - 1);
                     using (var pen = new Pen(Color.Firebrick, 3))
                     {
                         g.DrawLine(pen, size / 4, size / 4, size * 3 / 4, size * 3 / 4);
