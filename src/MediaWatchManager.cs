@@ -35,7 +35,7 @@ namespace FTM.Media
                 }
                 // Runs even when the item is already watched, so reopening starts the application
                 // again without a second watcher.
-                Process.Start(mediaItem.Filename);
+                Process.Start(Environment.OSVersion.Platform == PlatformID.Unix ? new ProcessStartInfo("xdg-open", "\"" + mediaItem.Filename + "\"") : new ProcessStartInfo(mediaItem.Filename));
             }
         }
 

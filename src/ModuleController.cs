@@ -536,7 +536,7 @@ namespace FTM.Media
                     if (FindMediaHelper.FindMedia(activeWorkItem, selectedMedia[i]))
                     {
                         ImageUtils.RefreshThumbnail(selectedMedia[i]);
-                        MediaChanged.Raise(this, new EventArgs<Tuple<MediaEventArgs, bool>>(System.Tuple.Create(new MediaEventArgs(MediaEventArgs.MediaToList(selectedMedia[i])), false)));
+                        MediaChanged.Raise(this, new EventArgs<Tuple<MediaEventArgs, bool>>(System.Tuple.Create(new MediaEventArgs(MediaEventArgs.MediaToList(selectedMedia[i])), true)));
                     }
                 }
                 System.Windows.Forms.Cursor.Current = Cursors.Default;

@@ -31,6 +31,17 @@ namespace FTM.Media
 
             Application.EnableVisualStyles();
             Application.SetCompatibleTextRenderingDefault(false);
+            Application.ThreadException += (s, e) =>
+            {
+                // The framework's own error dialog, which Windows shows by default and Mono does not.
+                using (var dialog = new ThreadExceptionDialog(e.Exception))
+                {
+                    if (dialog.ShowDialog() == DialogResult.Abort)
+                    {
+                        Application.Exit();
+                    }
+                }
+            };
             var root = CreateRootWorkItem(DataManager.Open(args[0]));
             var shell = root.Items.AddNew<ShellForm>();
             FTMApplicationContext.Instance.MainForm = shell;

@@ -37,6 +37,7 @@ namespace FTM.Media
                 _tab.Dock = DockStyle.Fill;
                 _tab.ToolstripMenuOptions = (ToolstripOptions)0xFFFF;
                 _tab.ContextMenuOptions = (MenuOptions)0xFFFF;
+                _tab.GetAllMedia = true;
                 Controls.Add(_tab);
                 Controls.Add(_containers);
                 _containers.Items.Add(new Choice(System.IO.Path.GetFileNameWithoutExtension(_data.FileName), _data));
@@ -46,6 +47,16 @@ namespace FTM.Media
                 }
 
                 _containers.SelectedIndexChanged += (s, e) => Show(((Choice)_containers.SelectedItem).Container);
+            }
+        }
+
+        [EventSubscription("MediaAdded", ThreadOption.UserInterface)]
+        public void OnMediaAdded(object sender, FTM.Shared.MediaEventArgs e)
+        {
+            // The media tab follows people, facts and citations; the whole tree's list is the host's to refresh.
+            if ((_containers.SelectedItem as Choice)?.Container is IDataService tree)
+            {
+                _tab.DisplayMedia(tree, false);
             }
         }
 
@@ -66,6 +77,10 @@ namespace FTM.Media
         {
             _host.State["SelectedMediaContainer"] = container;
             _host.RootWorkItem.State["SelectedPerson"] = container as IPerson;
+            if (container is IPerson person)
+            {
+                _data.CurrentPerson = person.ID;
+            }
             _tab.DisplayMedia(container, true);
         }
 

@@ -67,10 +67,11 @@ namespace FTM.Media.Controllers {
             var dialog = WorkItem.WorkItems.AddNew<ControlledWorkItem<CopyAndCategorizeViewController>>();
             dialog.State["SelectedMediaFiles"] = fileList;
             dialog.State["MediaAllowLinking"] = allowLink;
+            dialog.State["SelectedMediaFromTV"] = WorkItem.State["SelectedMediaFromTV"];
             dialog.Run();
             this.categoryList = dialog.State["SelectedCategories"] as IList<string>;
             var files = dialog.State["SelectedMediaFiles"] as IList<string>;
-            var filesFromTv = dialog.State["SelectedMediaFromTV"] as IList<(string caption, string filename, string note, string description)>;
+            IList<(string caption, string filename, string note, string description)> filesFromTv = (dialog.State["SelectedMediaFromTV"] as IList<(string From, string Source, string File, string SourceDB, string SourceID)>)?.Select(f => (f.From, f.File, Path.GetFileNameWithoutExtension(f.From), f.Source)).ToList();
             dialog.Terminate();
 
             return Tuple.Create(files, filesFromTv);

@@ -32,7 +32,7 @@ namespace FTM.Media.Controllers
 
 			    WorkItem.State["MediaAddCancelled"] = false;
 
-			    var tvMedia = WorkItem.State["SelectedMediaFromTV"] as IList<(string, string, string, string)>;
+			    var tvMedia = WorkItem.State["SelectedMediaFromTV"] as IList<(string, string, string, string, string)>;
 			    var mediaFiles = WorkItem.State["SelectedMediaFiles"] as IList<string>;
 			    if (mediaFiles == null && tvMedia == null)
 			    {
@@ -119,7 +119,7 @@ namespace FTM.Media.Controllers
         }
 
 
-	    private void AddDownloadItemsFromTV(IList<(string, string, string, string)> tvList, IList<string> fileList)
+	    private void AddDownloadItemsFromTV(IList<(string, string, string, string, string)> tvList, IList<string> fileList)
 		{
 			var copyResults = CopyFiles(fileList, false);
 

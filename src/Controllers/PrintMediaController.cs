@@ -19,7 +19,7 @@ namespace FTM.Media.Controllers
 
 		public override void Run()
 		{
-			var tempList = WorkItem.RootWorkItem.State["SelectedMedia"] as IList<IMedia>;
+			var tempList = (WorkItem.State["SelectedMedia"] ?? WorkItem.RootWorkItem.State["SelectedMedia"]) as IList<IMedia>;
 			if (tempList == null || tempList.Count <= 0)
 				return;
 			if (File.Exists(tempList[0].Filename))
@@ -99,8 +99,7 @@ namespace FTM.Media.Controllers
 				Rectangle marginConstrainedBounds = args.PageBounds;
 				marginConstrainedBounds.Inflate(-20, -20);
                 Rectangle scaledBounds = Shared.Controls.ImageProcessing.ImageUtils.GetScaledRectangle((Image) printMedia, marginConstrainedBounds);
-                args.Graphics.DrawImage((Image)printMedia, scaledBounds, 0, 0, printMedia.Width, printMedia.Height,
-                    GraphicsUnit.Pixel);
+                args.Graphics.DrawImage((Image)printMedia, scaledBounds);
             }
 		}
 

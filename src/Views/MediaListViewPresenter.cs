@@ -304,7 +304,7 @@ namespace FTM.Media.Views
 
         internal void OnMediaSelected(IList<IMedia> media)
         {
-            if (WorkItem.Status == WorkItemStatus.Inactive)
+            if (WorkItem.Status == WorkItemStatus.Active)
             {
                 MediaSelected.Raise(this, new MediaEventArgs(View.MediaContainer, media));
             }

@@ -585,7 +585,7 @@ namespace FTM.Media.Views
             Cursor = Cursors.WaitCursor;
             mediaListView.SortItems(SortOrder.Auto);
             viewPresenter.UpdateMediaCommands();
-            DisplayMedia(mediaListView.MediaContainer, true, false);
+            DisplayMedia(mediaListView.MediaContainer, true, GetAllMedia);
             orderChanged = true;
             Cursor = Cursors.Default;
         }

@@ -118,10 +118,12 @@ namespace Microsoft.Practices.CompositeUI.WinForms
             }
             try
             {
-                form.ShowDialog();
+                if (!form.IsDisposed)
+                    form.ShowDialog();
             }
             finally
             {
+                _windows.Remove(smartPart);
                 form.Dispose();
                 if (previous != null && previous != owner && previous.Status != WorkItemStatus.Terminated)
                     previous.Activate();

@@ -1,4 +1,4 @@
-// Stands in for the TWAIN scanner binding: "scans" by copying the image file named by FTM_SCANNER_IMAGE.
+// Stands in for the TWAIN scanner binding: a moment after ScanImage it "scans" by copying the image file named by FTM_SCANNER_IMAGE.
 using System;
 using System.IO;
 
@@ -25,7 +25,20 @@ namespace WIALib
             return Path.Combine(Path.GetTempPath(), "scan_" + Guid.NewGuid().ToString("N") + "." + type.ToString().ToLowerInvariant());
         }
 
+        private System.Windows.Forms.Timer pending;
+
         public void ScanImage(IntPtr parentWindow)
+        {
+            pending = new System.Windows.Forms.Timer { Interval = 1000 };
+            pending.Tick += (s, e) =>
+            {
+                Dispose();
+                Scan();
+            };
+            pending.Start();
+        }
+
+        private void Scan()
         {
             string source = Environment.GetEnvironmentVariable(ImageSetting);
             if (string.IsNullOrEmpty(source) || !File.Exists(source))
@@ -50,6 +63,8 @@ namespace WIALib
 
         public void Dispose()
         {
+            pending?.Dispose();
+            pending = null;
         }
     }
 }

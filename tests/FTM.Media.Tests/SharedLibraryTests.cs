@@ -52,14 +52,14 @@ namespace FTM.Media.Tests
         }
 
         [Fact]
-        public async Task DiskSearch_FindsMovedFileAndReportsProgress()
+        public void DiskSearch_FindsMovedFileAndReportsProgress()
         {
             var moved = Path.Combine(_dir, "deep", "er");
             Directory.CreateDirectory(moved);
             File.WriteAllText(Path.Combine(moved, "lost.jpg"), "x");
             int reports = 0;
             var progress = new SyncProgress(() => reports++);
-            var found = await new SearchFilesService(new[] { _dir }).SearchFiles(new[] { "lost.jpg", "never.jpg" }, progress);
+            var found = new SearchFilesService(new[] { _dir }).SearchFiles(new[] { "lost.jpg", "never.jpg" }, progress).Result;
             var info = Assert.Single(found);
             Assert.Equal("lost.jpg", info.SearchFileName);
             Assert.Equal(Path.Combine(moved, "lost.jpg"), info.FindFilePaths.First());

@@ -80,6 +80,7 @@ namespace FTM.Media.Tests
         public static void OnDialog(Func<Form, bool> match, Action<Form> answer)
         {
             var timer = new Timer { Interval = 50 };
+            Pending.Add(timer);
             timer.Tick += (s, e) =>
             {
                 var form = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Visible && match(f));
@@ -87,22 +88,40 @@ namespace FTM.Media.Tests
                 {
                     timer.Stop();
                     timer.Dispose();
+                    Pending.Remove(timer);
                     answer(form);
                 }
             };
             timer.Start();
         }
 
+        private static readonly System.Collections.Generic.List<Timer> Pending = new System.Collections.Generic.List<Timer>();
+
         public static void OnDialog<T>(Action<T> answer) where T : Form => OnDialog(f => f is T, f => answer((T)f));
 
         public void Dispose()
         {
+            Pending.ForEach(t => t.Dispose());
+            Pending.Clear();
             foreach (var form in Application.OpenForms.Cast<Form>().ToList())
             {
                 form.Close();
             }
             Root.Terminate();
             try { Directory.Delete(Folder, true); } catch (IOException) { }
+        }
+
+        // Runs ffmpeg or ffprobe and returns what it printed.
+        public static string RunMediaTool(string tool, string arguments)
+        {
+            var info = new System.Diagnostics.ProcessStartInfo(tool, arguments) { UseShellExecute = false, RedirectStandardOutput = true };
+            using (var process = System.Diagnostics.Process.Start(info))
+            {
+                var output = process.StandardOutput.ReadToEnd();
+                process.WaitForExit();
+                Assert.Equal(0, process.ExitCode);
+                return output;
+            }
         }
     }
 }

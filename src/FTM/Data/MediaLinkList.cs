@@ -106,7 +106,7 @@ namespace FTM.Data
 
         public Task<IFtmMediaSortedList> GetSortedPhotosMedia(MediaFileFilter filter) => Sorted(() => Linked().Where(m => ImageUtils.IsImage(m.Filename)), filter);
 
-        public Task<IFtmMediaSortedList> GetSortedAssociatedMediaFilteredByCategory(string category, MediaFileFilter filter) => Sorted(() => Linked().Where(m => _db.FilterMedia_ByCategory(category)(m)), filter);
+        public Task<IFtmMediaSortedList> GetSortedAssociatedMediaFilteredByCategory(string category, MediaFileFilter filter) => Sorted(() => category == GlobalStrings.CategoryAll ? Linked() : Linked().Where(m => _db.FilterMedia_ByCategory(category)(m)), filter);
 
         public Task<IFtmMediaSortedList> GetSortedUncategorizedMedia(MediaFileFilter filter) => Sorted(() => Linked().Where(m => m.Categories.Count == 0), filter);
 
@@ -165,7 +165,7 @@ namespace FTM.Data
                 parts = _db.CitationMap.Values.Where(c => c.Record.MasterSourceID == source.ID);
             }
 
-            var all = Linked().Concat(parts.SelectMany(p => p.Media.GetAll()));
+            var all = Linked().Concat(parts.Distinct().SelectMany(p => p.Media.GetAll()));
             return (distinct ? all.Distinct() : all).ToList();
         }
 

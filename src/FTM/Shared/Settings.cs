@@ -10,6 +10,15 @@ namespace FTM.Shared
 
         private T Value<T>(string name) => (T)this[name];
 
+        public override void Save()
+        {
+            foreach (SettingsProperty property in Properties)
+            {
+                this[property.Name] = this[property.Name];
+            }
+            base.Save();
+        }
+
         [UserScopedSetting, DefaultSettingValue("0.5")]
         public double AlphaPlayerVolume { get => Value<double>(nameof(AlphaPlayerVolume)); set => this[nameof(AlphaPlayerVolume)] = value; }
 

@@ -26,6 +26,10 @@ namespace FTM.Media.Views.Internal {
             return base.GetFormattedValue(value, rowIndex, ref cellStyle, valueConverter, formattedConverter, context);
         }
 
+        protected override Rectangle GetContentBounds(Graphics graphics, DataGridViewCellStyle cellStyle, int rowIndex) {
+            return GetValue(rowIndex) is MediaItem ? Rectangle.Empty : base.GetContentBounds(graphics, cellStyle, rowIndex);
+        }
+
         protected override void Paint(Graphics graphics, Rectangle clipBounds, Rectangle cellBounds, int rowIndex, DataGridViewElementStates elementState, object value, object formattedValue, string errorText, DataGridViewCellStyle cellStyle, DataGridViewAdvancedBorderStyle borderStyle, DataGridViewPaintParts paintParts) {
             //// Paint background
             graphics.DrawRectangle(SystemPens.Window, cellBounds);

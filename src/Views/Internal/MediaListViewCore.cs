@@ -281,6 +281,7 @@ namespace FTM.Media.Views.Internal
 
     protected override void OnMouseDown(MouseEventArgs args)
     {
+      var downSelection = SelectedCells.Cast<DataGridViewCell>().ToList();
       try
       {
         base.OnMouseDown(args);
@@ -289,6 +290,8 @@ namespace FTM.Media.Views.Internal
       {
         Console.WriteLine(ex.ToString());
       }
+      if (args.Button == MouseButtons.Right && downSelection.Count > 1)
+        KeepSelection(downSelection);
       _lastSelected = null;
       _hasMouseDrag = true;
       if (!IsInitializing && MediaItemSelected != null)
@@ -316,7 +319,9 @@ namespace FTM.Media.Views.Internal
         var isMultiselectWithRightClick = this._mediaCollection.Selected?.Count > 1 && args.Button == MouseButtons.Right;
         if (!isMultiselectWithRightClick)
         {
+          var clickSelection = SelectedCells.Cast<DataGridViewCell>().ToList();
           CurrentCell = mediaCell;
+          KeepSelection(clickSelection);
 
           if (this.IsSelectedItemsChanged() || _lastSelected == null)
           {
@@ -333,6 +338,12 @@ namespace FTM.Media.Views.Internal
           }
         }
       }
+    }
+
+    private void KeepSelection(List<DataGridViewCell> cells)
+    {
+      SelectedCells.Cast<DataGridViewCell>().Except(cells).ToList().ForEach(cell => cell.Selected = false);
+      cells.ForEach(cell => cell.Selected = true);
     }
 
     private bool IsSelectedItemsChanged()

@@ -14,7 +14,7 @@ namespace FTM.Media.Views.Slideshow {
 
     using TaldaTor.Shared.Interfaces;
 
-    internal class SlideshowMedia : IMedia, ICloneable {
+    internal class SlideshowMedia : IMedia, IOrdered, ICloneable {
         #region MediaID PID { get; }
         public MediaID PID { get; private set; }
         #endregion

@@ -190,7 +190,7 @@ namespace FTM.Data.Sort
     public class FtmMediaSortedFromList : FtmMediaSortedList
     {
         public FtmMediaSortedFromList(MediaList media)
-            : base(() => media.Cast<IMedia>().ToList(), false)
+            : base(() => media.Cast<IMedia>().OrderBy(m => (m as IOrdered)?.Order ?? 0).ToList(), false)
         {
         }
     }

@@ -81,9 +81,9 @@ namespace FTM.Shared.Controls.ImageProcessing
             }
             if (!File.Exists(media.Filename))
             {
-                return MarkAsMissing(media.Thumbnail);
+                return media.Thumbnail == null ? null : MarkAsMissing(media.Thumbnail);
             }
-            var thumb = CreateThumbnail(media.Filename);
+            var thumb = CreateThumbnail(media.Filename) ?? GetMediaIcon(media, true);
             if (thumb != null)
             {
                 media.Thumbnail = thumb;

@@ -1,0 +1,105 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using FTM.Shared;
+using FTM.Shared.Controls;
+using Microsoft.Practices.SmartClient.Library;
+using TaldaTor.Shared.Interfaces;
+using Xunit;
+
+namespace FTM.Media.Tests
+{
+    public class DeleteUnlinkMediaTests
+    {
+        private static int[] Ids(IEnumerable<IMedia> media) => media.Select(m => (int)m.ID).OrderBy(i => i).ToArray();
+
+        [Fact]
+        public void Delete_TwoItemsWithTheirFiles_RemovesRecordsAndLinks_MovesFilesToTrash_AndTheListDropsThem()
+        {
+            using (var tree = new TestTree())
+            {
+                var emily = tree.Person("Emily Smith");
+                var list = TestTree.ListOf(tree.ShowTab(emily));
+                var media = Enumerable.Range(0, list.MediaCollection.Count).Select(i => list.MediaCollection[i]).ToList();
+                var home = Path.Combine(tree.Folder, "home");
+                Environment.SetEnvironmentVariable("XDG_DATA_HOME", home);
+                try
+                {
+                    TestTree.OnDialog<DeleteFileDialog>(d => { d.DeleteFiles = true; d.DialogResult = DialogResult.Yes; });
+                    using (new VolatileState(tree.Host.State))
+                    {
+                        tree.Host.State["SelectedMedia"] = media;
+                        tree.Host.State["SelectedMediaContainer"] = emily;
+                        tree.Root.Commands["MediaDeleteMedia"].Execute();
+                    }
+                }
+                finally
+                {
+                    Environment.SetEnvironmentVariable("XDG_DATA_HOME", null);
+                }
+
+                TestTree.Pump(() => list.MediaCollection.Count == 0);
+                Assert.Equal(0, list.MediaCollection.Count);
+                Assert.Equal(new[] { "birth-record-page.jpg", "emily-portrait.jpg" }, Directory.GetFiles(Path.Combine(home, "Trash", "files")).Select(Path.GetFileName).OrderBy(f => f));
+                tree.Data.Save();
+                var reopened = tree.Reopen();
+                Assert.Equal(new[] { 1, 4 }, Ids(reopened.Media.GetAll()));
+                Assert.Empty(reopened.Citations.GetAll().Single().Media.GetAll());
+            }
+        }
+
+        [Fact]
+        public void UnlinkAll_PersonAndFactLinks_LeavesTheRecordInTheTree()
+        {
+            using (var tree = new TestTree())
+            {
+                var john = tree.Person("John Smith");
+                var list = TestTree.ListOf(tree.ShowTab(john));
+                var wedding = list.MediaCollection[0];
+                var marriage = tree.Data.Facts.Get((FactID)8);
+                var links = new MediaLinkCollection(2)
+                {
+                    new MediaLink { Owner = john, Media = wedding },
+                    new MediaLink { Owner = tree.Data.Relationships.Get((RelationshipID)1), Fact = marriage, Media = wedding }
+                };
+                using (new VolatileState(tree.Host.State))
+                {
+                    tree.Host.State["SelectedMedia"] = new List<IMedia> { wedding };
+                    tree.Host.State["MediaLinksCollection"] = links;
+                    tree.Host.State["MediaDeleteItems"] = false;
+                    tree.Root.Commands["MediaUnlinkAllMedia"].Execute();
+                }
+
+                TestTree.Pump(() => list.MediaCollection.Count == 0);
+                Assert.Equal(0, list.MediaCollection.Count);
+                tree.Data.Save();
+                var reopened = tree.Reopen();
+                Assert.Equal(new[] { 1, 2, 3, 4 }, Ids(reopened.Media.GetAll()));
+                Assert.Empty(reopened.People.Get(john.ID).Media.GetAll());
+                Assert.Empty(reopened.Facts.Get((FactID)8).Media.GetAll());
+            }
+        }
+
+        [Fact]
+        public void SilentUnlink_AsAfterADrag_RemovesOnlyThatLink()
+        {
+            using (var tree = new TestTree())
+            {
+                var emily = tree.Person("Emily Smith");
+                var portrait = tree.Data.Media.Get((MediaID)2);
+                using (new VolatileState(tree.Host.State))
+                {
+                    tree.Host.State["SelectedMediaContainer"] = emily;
+                    tree.Host.State["SelectedMedia"] = new List<IMedia> { portrait };
+                    tree.Host.State["MediaSupressWarnings"] = true;
+                    tree.Root.Commands["MediaUnlinkMedia"].Execute();
+                }
+
+                Assert.Equal(new[] { 3 }, Ids(emily.Media.GetAll(true)));
+                Assert.NotNull(tree.Data.Media.Get((MediaID)2));
+            }
+        }
+    }
+}
