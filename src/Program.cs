@@ -46,7 +46,11 @@ namespace FTM.Media
             var shell = root.Items.AddNew<ShellForm>();
             FTMApplicationContext.Instance.MainForm = shell;
             Application.Run(FTMApplicationContext.Instance);
-            ((DataManager)root.Services.Get<IDataService>()).Save();
+            var data = (DataManager)root.Services.Get<IDataService>();
+            if (data.IsDirty)
+            {
+                data.Save();
+            }
         }
 
         internal static WorkItem CreateRootWorkItem(DataManager data)
