@@ -245,8 +245,17 @@ namespace FTM.Data
         }
 
         public int ID => _record.ID;
-        public string Text => _record.Text;
         public NoteType Type { get; }
+
+        public string Text
+        {
+            get => _record.Text;
+            set
+            {
+                _record.Text = value;
+                DataManager.Current?.MarkDirty();
+            }
+        }
 
         public override string ToString() => Text ?? string.Empty;
     }
@@ -265,6 +274,20 @@ namespace FTM.Data
         public int Count => _notes.Count;
 
         public IList<INote> GetAll() => _notes.Select(n => (INote)new TreeNote(n, _type)).ToList();
+
+        public INote Add(NoteType type, string text)
+        {
+            var record = new NoteRecord { ID = _notes.Count == 0 ? 1 : _notes.Max(n => n.ID) + 1, Text = text };
+            _notes.Add(record);
+            DataManager.Current?.MarkDirty();
+            return new TreeNote(record, type);
+        }
+
+        public void Remove(INote note)
+        {
+            _notes.RemoveAll(n => n.ID == note.ID);
+            DataManager.Current?.MarkDirty();
+        }
     }
 
     public class CitationList : ICitationList
