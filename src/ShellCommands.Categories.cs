@@ -9,6 +9,7 @@ namespace FTM.Media
     using FTM.Data.Commands.CommandCreators;
     using FTM.Data.Commands.Media;
     using FTM.Shared;
+    using FTM.UI.Common;
     using FTM.UI.Common.Categories;
     using Microsoft.Practices.CompositeUI.Commands;
 
@@ -26,17 +27,9 @@ namespace FTM.Media
             var manager = new CategoryManager(WorkItem.Services.Get<IDataService>());
             var before = manager.AllCategories.Where(c => media.All(m => m.Categories.Contains(c))).ToList();
             before.ForEach(c => manager.Select(c, true));
-            using (var form = new Form { Text = "Categories", ClientSize = new Size(320, 360), StartPosition = FormStartPosition.CenterParent, MinimizeBox = false, MaximizeBox = false, ShowInTaskbar = false })
+            var list = new CategoryListView { Dock = DockStyle.Fill, HeaderText = "Category" };
+            using (var form = OkCancelDialog.Create("Categories", new Size(320, 360), list))
             {
-                var list = new CategoryListView { Dock = DockStyle.Fill, HeaderText = "Category" };
-                var buttons = new FlowLayoutPanel { Dock = DockStyle.Bottom, Height = 34, FlowDirection = FlowDirection.RightToLeft };
-                var cancel = new Button { Text = "Cancel", DialogResult = DialogResult.Cancel };
-                var ok = new Button { Text = "OK", DialogResult = DialogResult.OK };
-                buttons.Controls.AddRange(new Control[] { cancel, ok });
-                form.Controls.Add(list);
-                form.Controls.Add(buttons);
-                form.AcceptButton = ok;
-                form.CancelButton = cancel;
                 list.InitializeCategories(manager);
                 if (form.ShowDialog(FTMApplicationContext.Instance.MainForm) != DialogResult.OK)
                 {

@@ -25,17 +25,9 @@ namespace FTM.Media
         [CommandHandler("MediaLinkToSource")]
         public void LinkToSource(object sender, EventArgs e)
         {
-            using (var form = new Form { Text = GlobalStrings.Find, ClientSize = new Size(360, 300), StartPosition = FormStartPosition.CenterParent, ShowInTaskbar = false, MinimizeBox = false, MaximizeBox = false })
+            var list = new ListBox { Dock = DockStyle.Fill, IntegralHeight = false };
+            using (var form = OkCancelDialog.Create(GlobalStrings.Find, new Size(360, 300), list))
             {
-                var list = new ListBox { Dock = DockStyle.Fill, IntegralHeight = false };
-                var buttons = new FlowLayoutPanel { Dock = DockStyle.Bottom, FlowDirection = FlowDirection.RightToLeft, Height = 34 };
-                var cancel = new Button { Text = "Cancel", DialogResult = DialogResult.Cancel };
-                var ok = new Button { Text = "OK", DialogResult = DialogResult.OK };
-                buttons.Controls.AddRange(new Control[] { cancel, ok });
-                form.Controls.Add(list);
-                form.Controls.Add(buttons);
-                form.AcceptButton = ok;
-                form.CancelButton = cancel;
                 list.Items.AddRange(WorkItem.Services.Get<IDataService>().Citations.GetAll().OrderBy(c => c.ToString()).ToArray<object>());
                 list.SelectedIndex = list.Items.Count > 0 ? 0 : -1;
                 if (form.ShowDialog(FTMApplicationContext.Instance.MainForm) == DialogResult.OK)

@@ -15,20 +15,10 @@ namespace FTM.UI.Common
         public override void Run()
         {
             var people = WorkItem.Services.Get<IDataService>()?.People.GetAll().OrderBy(p => p.ToString("R")).ToList();
-            using (var form = new Form { Text = GlobalStrings.Find + GlobalStrings.Person, ClientSize = new Size(360, 420), StartPosition = FormStartPosition.CenterParent, ShowInTaskbar = false, MinimizeBox = false, MaximizeBox = false })
+            var filter = new TextBox { Dock = DockStyle.Top };
+            var list = new ListBox { Dock = DockStyle.Fill, IntegralHeight = false };
+            using (var form = OkCancelDialog.Create(GlobalStrings.Find + GlobalStrings.Person, new Size(360, 420), list, filter))
             {
-                var filter = new TextBox { Dock = DockStyle.Top };
-                var list = new ListBox { Dock = DockStyle.Fill, IntegralHeight = false };
-                var buttons = new FlowLayoutPanel { Dock = DockStyle.Bottom, FlowDirection = FlowDirection.RightToLeft, Height = 34 };
-                var cancel = new Button { Text = "Cancel", DialogResult = DialogResult.Cancel };
-                var ok = new Button { Text = "OK", DialogResult = DialogResult.OK };
-                buttons.Controls.Add(cancel);
-                buttons.Controls.Add(ok);
-                form.Controls.Add(list);
-                form.Controls.Add(filter);
-                form.Controls.Add(buttons);
-                form.AcceptButton = ok;
-                form.CancelButton = cancel;
                 list.Format += (s, e) => e.Value = ((IPerson)e.ListItem).ToString("R");
                 void Fill()
                 {

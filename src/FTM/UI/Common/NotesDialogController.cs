@@ -17,18 +17,11 @@ namespace FTM.UI.Common
 
         public override void Run()
         {
-            using (var form = new Form { Text = Title, ClientSize = new Size(480, 320), StartPosition = FormStartPosition.CenterParent, ShowInTaskbar = false, MinimizeBox = false })
+            var editor = new NotesEditor { Dock = DockStyle.Fill, AutoSave = false, NoteType = NoteType };
+            using (var form = OkCancelDialog.Create(Title, new Size(480, 320), editor))
             {
-                var editor = new NotesEditor { Dock = DockStyle.Fill, AutoSave = false, NoteType = NoteType };
-                var buttons = new FlowLayoutPanel { Dock = DockStyle.Bottom, FlowDirection = FlowDirection.RightToLeft, Height = 34 };
-                var cancel = new Button { Text = "Cancel", DialogResult = DialogResult.Cancel };
-                var ok = new Button { Text = "OK", DialogResult = DialogResult.OK };
-                buttons.Controls.Add(cancel);
-                buttons.Controls.Add(ok);
-                form.Controls.Add(editor);
-                form.Controls.Add(buttons);
+                form.MaximizeBox = true;
                 form.AcceptButton = null;
-                form.CancelButton = cancel;
                 editor.DisplayNote(NoteContainer);
                 if (form.ShowDialog(FTMApplicationContext.Instance.MainForm) == DialogResult.OK)
                     editor.Save();
