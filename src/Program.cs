@@ -31,25 +31,39 @@ namespace FTM.Media
 
             Application.EnableVisualStyles();
             Application.SetCompatibleTextRenderingDefault(false);
-            Application.ThreadException += (s, e) =>
-            {
-                // The framework's own error dialog, which Windows shows by default and Mono does not.
-                using (var dialog = new ThreadExceptionDialog(e.Exception))
-                {
-                    if (dialog.ShowDialog() == DialogResult.Abort)
-                    {
-                        Application.Exit();
-                    }
-                }
-            };
+            Application.ThreadException += (s, e) => ShowError(e.Exception);
             var root = CreateRootWorkItem(DataManager.Open(args[0]));
             var shell = root.Items.AddNew<ShellForm>();
             FTMApplicationContext.Instance.MainForm = shell;
-            Application.Run(FTMApplicationContext.Instance);
+            while (!shell.IsDisposed)
+            {
+                try
+                {
+                    Application.Run(FTMApplicationContext.Instance);
+                }
+                catch (Exception e)
+                {
+                    // Mono lets an exception of a key's pre-processing leave the loop: the same dialog, then the loop goes on.
+                    ShowError(e);
+                }
+            }
+
             var data = (DataManager)root.Services.Get<IDataService>();
             if (data.IsDirty)
             {
                 data.Save();
+            }
+        }
+
+        // The framework's own error dialog, which Windows shows by default and Mono does not.
+        private static void ShowError(Exception exception)
+        {
+            using (var dialog = new ThreadExceptionDialog(exception))
+            {
+                if (dialog.ShowDialog() == DialogResult.Abort)
+                {
+                    Application.Exit();
+                }
             }
         }
 

@@ -105,7 +105,11 @@ namespace Microsoft.Practices.CompositeUI
             if (item is Form form)
                 TrackActivation(form, workItem);
             if (item is Control control)
+            {
+                control.Enter -= ActivateOwner;
+                control.Enter += ActivateOwner;
                 BuildChildren(control, workItem);
+            }
         }
 
         internal static void TearDown(object item, WorkItem workItem)
@@ -145,16 +149,36 @@ namespace Microsoft.Practices.CompositeUI
             }
         }
 
+        // The work item whose view has the focus is the active one.
+        private static void ActivateOwner(object sender, EventArgs e)
+        {
+            OwnerOf(sender)?.Activate();
+        }
+
+        private static WorkItem FocusedOwner(Form form)
+        {
+            Control control = form.ActiveControl;
+            while (control is ContainerControl container && container.ActiveControl != null)
+                control = container.ActiveControl;
+            for (; control != null && control != form; control = control.Parent)
+            {
+                if (OwnerOf(control) != null)
+                    return OwnerOf(control);
+            }
+            return null;
+        }
+
         private static void TrackActivation(Form form, WorkItem workItem)
         {
             WorkItem previous = null;
             EventHandler activate = (s, e) =>
             {
                 var service = workItem.ActivationService as Microsoft.Practices.SmartClient.Library.WorkItemActivationService;
-                if (service == null || service.ActiveWorkItem == workItem || workItem.Status == WorkItemStatus.Terminated)
+                var target = FocusedOwner(form) ?? workItem;
+                if (service == null || service.ActiveWorkItem == target || target.Status == WorkItemStatus.Terminated)
                     return;
                 previous = service.ActiveWorkItem;
-                workItem.Activate();
+                target.Activate();
             };
             form.Load += activate;
             form.Activated += activate;

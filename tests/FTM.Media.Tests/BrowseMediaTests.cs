@@ -1,5 +1,9 @@
+using System;
+using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
+using TaldaTor.Shared.Interfaces;
 using Xunit;
 
 namespace FTM.Media.Tests
@@ -26,6 +30,32 @@ namespace FTM.Media.Tests
                 var emily = reopened.People.GetAll().First(p => p.Name.ToString() == "Emily Smith");
                 var order = emily.Media.GetSortedAssociatedMedia(TaldaTor.Shared.Interfaces.MediaFileFilter.IncludeAll, true, true).Result;
                 Assert.Equal("Emily, school portrait", order[0].Caption);
+            }
+        }
+
+        // What the window system does on activation and a click.
+        private static void Invoke(object target, Type type, string method, EventArgs args) =>
+            type.GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(target, new object[] { args });
+
+        [Fact]
+        public void ChoosingATile_AfterADialogWasClosed_IsTheProgramsSelectedMedia()
+        {
+            using (var tree = new TestTree())
+            {
+                var shell = tree.Root.Items.AddNew<ShellForm>();
+                shell.Show();
+                var list = TestTree.ListOf(shell.Controls.OfType<Views.MediaTabView>().Single());
+                TestTree.Pump(() => list.MediaCollection?.Count > 0);
+                TestTree.OnDialog(f => f != shell, f => f.Close());
+                list.LinkMedia();
+                Invoke(shell, typeof(Form), "OnActivated", EventArgs.Empty);
+
+                // A click on the second tile.
+                var grid = (Control)typeof(Views.MediaListView).GetField("_mediaControl", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(list);
+                grid.Focus();
+                var cell = ((DataGridView)grid).GetCellDisplayRectangle(1, 0, false);
+                Invoke(grid, typeof(Control), "OnMouseDown", new MouseEventArgs(MouseButtons.Left, 1, cell.X + 5, cell.Y + 5, 0));
+                Assert.Equal(new[] { list.MediaCollection[1] }, (IList<IMedia>)tree.Root.State["SelectedMedia"]);
             }
         }
     }
