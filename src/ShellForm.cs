@@ -1,4 +1,4 @@
-// The shell window: a drop-down to choose the whole tree or one person, and the media tab for it.
+// The shell window: a drop-down to choose the whole tree, one person or one source citation, and the media tab for it.
 namespace FTM.Media
 {
     using System;
@@ -44,6 +44,10 @@ namespace FTM.Media
                 foreach (var person in _data.People.GetAll())
                 {
                     _containers.Items.Add(new Choice(person.Name.ToString(), person));
+                }
+                foreach (var citation in _data.Citations.GetAll())
+                {
+                    _containers.Items.Add(new Choice(citation.ToString(), citation));
                 }
 
                 _containers.SelectedIndexChanged += (s, e) => Show(((Choice)_containers.SelectedItem).Container);

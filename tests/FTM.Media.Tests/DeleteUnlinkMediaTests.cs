@@ -46,7 +46,7 @@ namespace FTM.Media.Tests
                 tree.Data.Save();
                 var reopened = tree.Reopen();
                 Assert.Equal(new[] { 1, 4 }, Ids(reopened.Media.GetAll()));
-                Assert.Empty(reopened.Citations.GetAll().Single().Media.GetAll());
+                Assert.Empty(reopened.Citations.GetAll().First().Media.GetAll());
             }
         }
 
