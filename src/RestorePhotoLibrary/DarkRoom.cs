@@ -3,6 +3,8 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media.Imaging;
+using FTM.Shared;
+using FTM.Shared.AlbumWalk;
 using TaldaTor.Shared.Interfaces;
 
 namespace RestorePhotoLibrary.ViewModel
@@ -47,8 +49,19 @@ namespace RestorePhotoLibrary.ViewModel
             Tool = tool;
         }
 
+        // The stand-in changes nothing: the media's current picture is its file's (for an album walk, the picture inside it).
         public void Save()
         {
+            if (Media == null)
+            {
+                return;
+            }
+
+            using (var tap = Media.Filename.IsTap() ? new AlbumWalkTapFile(Media.Filename) : null)
+            {
+                var picture = new Uri(tap?.ImageFilePath ?? Media.Filename);
+                _parent.ApplyChanges(Media, BitmapFrame.Create(picture, BitmapCreateOptions.IgnoreImageCache, BitmapCacheOption.OnLoad));
+            }
         }
 
         public void Close()
@@ -72,7 +85,11 @@ namespace RestorePhotoLibrary
         public DarkroomPanelControl(IDarkRoomParent parent)
         {
             var close = new Button { Content = "Close", HorizontalAlignment = HorizontalAlignment.Right, Margin = new Thickness(4) };
-            close.Click += (s, e) => parent.Cancel();
+            close.Click += (s, e) =>
+            {
+                (DataContext as IDarkRoom)?.Close();
+                parent.Cancel();
+            };
             var title = new TextBlock { Margin = new Thickness(4) };
             title.SetBinding(TextBlock.TextProperty, new System.Windows.Data.Binding("Tool"));
             var panel = new DockPanel();

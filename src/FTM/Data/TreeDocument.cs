@@ -31,9 +31,22 @@ namespace FTM.Data
         public int ID { get; set; }
         public Sex Sex { get; set; }
         public int PhotoID { get; set; }
+        public CropRecord Crop { get; set; }
         public List<FactRecord> Facts { get; set; } = new List<FactRecord>();
         public List<int> CitationIDs { get; set; } = new List<int>();
         public List<NoteRecord> Notes { get; set; } = new List<NoteRecord>();
+    }
+
+    // The crop of the person's photo: the rectangle, the size of the image it was drawn on, and the hash of that file.
+    public class CropRecord
+    {
+        public double X { get; set; }
+        public double Y { get; set; }
+        public double Width { get; set; }
+        public double Height { get; set; }
+        public double ImageWidth { get; set; }
+        public double ImageHeight { get; set; }
+        public string FileHash { get; set; }
     }
 
     public class RelationshipRecord

@@ -52,9 +52,28 @@ namespace FTM.Data
             get => DataManager.Get(_db.MediaMap, Record.PhotoID);
             set
             {
+                if (Record.PhotoID != (value?.ID ?? 0))
+                {
+                    Record.Crop = null;
+                }
+
                 Record.PhotoID = value?.ID ?? 0;
                 _db.MarkDirty();
             }
+        }
+
+        public IFtmCroppedMedia GetCroppedMedia()
+        {
+            var crop = Record.Crop;
+            return Photo == null ? null : new CroppedMedia(Photo, crop == null ? null : new CropRect(new System.Windows.Rect(crop.X, crop.Y, crop.Width, crop.Height), new System.Windows.Size(crop.ImageWidth, crop.ImageHeight), crop.FileHash));
+        }
+
+        public void UpdateCroppedMedia(IMedia media, ICropShape shape)
+        {
+            Photo = media;
+            var crop = shape as CropRect;
+            Record.Crop = crop == null ? null : new CropRecord { X = crop.Rect.X, Y = crop.Rect.Y, Width = crop.Rect.Width, Height = crop.Rect.Height, ImageWidth = crop.ImageSize.Width, ImageHeight = crop.ImageSize.Height, FileHash = crop.OriginalFileHash };
+            _db.MarkDirty();
         }
 
         public IPerson Spouse
@@ -95,19 +114,9 @@ namespace FTM.Data
 
     public class TreePersonWithCrop : TreePerson, IPerson2
     {
-        private ICropShape _cropShape;
-
         internal TreePersonWithCrop(DataManager db, PersonRecord record)
             : base(db, record)
         {
-        }
-
-        public IFtmCroppedMedia GetCroppedMedia() => Photo == null ? null : new CroppedMedia(Photo, _cropShape);
-
-        public void UpdateCroppedMedia(IMedia media, ICropShape shape)
-        {
-            Photo = media;
-            _cropShape = shape;
         }
 
         public void RefreshPersonPhoto(System.Windows.Media.Imaging.BitmapSource image)

@@ -28,6 +28,40 @@ namespace FTM.Media.Views.CropMediaDialog
 			if (viewModel != null)
 				viewModel.ActionCloseWindow = Close;
 		}
+
+		private Point _dragStart;
+		private Rect _dragRect;
+		private Point? _dragAnchor;
+
+		// Pressed inside the crop rectangle it moves; pressed at its lower right corner, or outside it, the rectangle is drawn anew.
+		private void CropCanvas_MouseLeftButtonDown(object sender, System.Windows.Input.MouseButtonEventArgs e)
+		{
+			if (!(DataContext is CropMediaDialogViewModel viewModel) || viewModel.IsModeReadOnly)
+				return;
+
+			var canvas = (UIElement)sender;
+			_dragStart = e.GetPosition(canvas);
+			_dragRect = viewModel.CropRectangle;
+			var inside = _dragRect.Contains(_dragStart);
+			var atCorner = inside && _dragStart.X > _dragRect.X + _dragRect.Width * 3 / 4 && _dragStart.Y > _dragRect.Y + _dragRect.Height * 3 / 4;
+			_dragAnchor = atCorner ? _dragRect.TopLeft : inside ? (Point?)null : _dragStart;
+			canvas.CaptureMouse();
+		}
+
+		private void CropCanvas_MouseMove(object sender, System.Windows.Input.MouseEventArgs e)
+		{
+			var canvas = (UIElement)sender;
+			if (!canvas.IsMouseCaptured || !(DataContext is CropMediaDialogViewModel viewModel))
+				return;
+
+			var point = e.GetPosition(canvas);
+			viewModel.CropRectangle = _dragAnchor.HasValue ? new Rect(_dragAnchor.Value, point) : Rect.Offset(_dragRect, point - _dragStart);
+		}
+
+		private void CropCanvas_MouseLeftButtonUp(object sender, System.Windows.Input.MouseButtonEventArgs e)
+		{
+			((UIElement)sender).ReleaseMouseCapture();
+		}
 	}
 
 	public class MediaCropDialogController : Microsoft.Practices.SmartClient.Library.WorkItemController, IMediaCropDialogController

@@ -29,13 +29,16 @@ namespace FTM.Data.NextDB.Journal.Journals
 namespace FTM.Data.NextDB.Managers
 {
     using System;
+    using System.Collections.Generic;
     using System.Linq;
     using FTM.Data.DB;
     using TaldaTor.Shared.Interfaces;
 
     public interface IDbWatermarkManager
     {
-        long? GetWatermarkIdByName(string name = null);
+        long? GetWatermarkIdByName();
+        long? GetWatermarkIdByName(string name);
+        string GetWatermarkName();
     }
 
     public class DbRecordManager<TId, T>
@@ -77,10 +80,16 @@ namespace FTM.Data.NextDB.Managers
             _db = db;
         }
 
-        public long? GetWatermarkIdByName(string name = null)
+        // Without a name: the tree's watermark. A null name is no watermark.
+        public long? GetWatermarkIdByName() => First(w => true)?.Key;
+
+        public long? GetWatermarkIdByName(string name) => name == null ? null : First(w => string.Equals(w.Value, name, StringComparison.CurrentCultureIgnoreCase))?.Key;
+
+        public string GetWatermarkName() => First(w => true)?.Value;
+
+        private KeyValuePair<long, string>? First(Func<KeyValuePair<long, string>, bool> match)
         {
-            var match = _db.Watermarks.Where(w => name == null || string.Equals(w.Value, name, StringComparison.CurrentCultureIgnoreCase)).OrderBy(w => w.Key);
-            return match.Any() ? match.First().Key : (long?)null;
+            return _db.Watermarks.Where(match).OrderBy(w => w.Key).Cast<KeyValuePair<long, string>?>().FirstOrDefault();
         }
     }
 }

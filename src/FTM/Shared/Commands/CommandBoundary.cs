@@ -3,12 +3,14 @@ namespace FTM.Shared.Commands
 {
     using System;
     using System.Collections.Generic;
+    using System.Linq;
     using FTM.Data;
 
     public class CommandBoundary : IDisposable
     {
         private readonly List<FTMCommand> _commands = new List<FTMCommand>();
         private DataManager _db;
+        private CommandBoundary _outer;
         private string _snapshot;
         private bool _closed;
 
@@ -29,11 +31,16 @@ namespace FTM.Shared.Commands
                     _db.UndoStack.RemoveAt(0);
                 }
             }
+            else
+            {
+                // A scope inside another is undone with it.
+                _outer = _db.UndoStack.LastOrDefault();
+            }
         }
 
         public void Add(FTMCommand command)
         {
-            _commands.Add(command);
+            (_outer ?? this)._commands.Add(command);
         }
 
         public void Dispose()

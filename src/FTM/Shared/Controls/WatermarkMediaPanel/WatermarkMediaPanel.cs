@@ -38,6 +38,7 @@ namespace FTM.Shared.Controls.WatermarkMediaPanel
         {
             _watermarks = watermarks;
             _isWatermarkEnable = isEnabled && watermarks?.GetWatermarkIdByName() != null;
+            SelectedWatermarkName = watermarks?.GetWatermarkName();
         }
 
         public event PropertyChangedEventHandler PropertyChanged;
