@@ -652,7 +652,7 @@ namespace FTM.Media.Views
               
                 // initialize current state
                 if (button == buttonAllMedia)
-                    viewPresenter.InitializeMediaList(container, selectedItems, false);
+                    viewPresenter.InitializeMediaList(container, selectedItems, GetAllMedia);
                 else
                 if (button == buttonPhotos)
                     viewPresenter.InitializeMediaList(container, selectedItems, MediaTabViewPresenter.MediaFilter.Photos);

@@ -1,3 +1,4 @@
+using System.Linq;
 using System.Windows.Forms;
 using Xunit;
 
@@ -5,17 +6,44 @@ namespace FTM.Media.Tests
 {
     public class BrowseSortTests
     {
+        private static string[] Captions(Views.MediaListView list) =>
+            Enumerable.Range(0, list.MediaCollection.Count).Select(i => list.MediaCollection[i].Caption).ToArray();
+
         [Fact]
-        public void Sort_OnAPersonListedDeep_KeepsTheirDeepMedia()
+        public void SortAfterAMove_OnAPersonListedDeep_PutsTheirDeepMediaBackInTheAutomaticOrder()
         {
             using (var tree = new TestTree())
             {
                 var tab = tree.ShowTab(tree.Person("Emily Smith"));
                 tab.GetAllMedia = true;
                 var list = TestTree.ListOf(tab);
+                var toolStrip = (ToolStrip)tab.Controls.Find("toolStrip", true)[0];
                 list.SelectedItems = new[] { list.MediaCollection[1] };
-                ((ToolStrip)tab.Controls.Find("toolStrip", true)[0]).Items["sortButton"].PerformClick();
-                TestTree.Pump(() => list.MediaCollection.Count != 2, 1500);
+                toolStrip.Items["forwardButton"].PerformClick();
+                Assert.Equal(new[] { "Emily, school portrait", "Birth record of Emily Smith" }, Captions(list));
+
+                toolStrip.Items["sortButton"].PerformClick();
+                TestTree.Pump(() => list.MediaCollection.Count == 2 && list.MediaCollection[0].Caption.StartsWith("Birth"), 1500);
+
+                Assert.Equal(new[] { "Birth record of Emily Smith", "Emily, school portrait" }, Captions(list));
+                var emily = tree.Reopen().People.GetAll().First(p => p.Name.ToString() == "Emily Smith");
+                var order = emily.Media.GetSortedAssociatedMedia(TaldaTor.Shared.Interfaces.MediaFileFilter.IncludeAll, true, true).Result;
+                Assert.Equal("Birth record of Emily Smith", order[0].Caption);
+            }
+        }
+
+        [Fact]
+        public void AllMediaAfterPhotos_OnAPersonListedDeep_ListsTheirDeepMediaAgain()
+        {
+            using (var tree = new TestTree())
+            {
+                var tab = tree.ShowTab(tree.Person("Emily Smith"));
+                tab.GetAllMedia = true;
+                var list = TestTree.ListOf(tab);
+                var toolStrip = (ToolStrip)tab.Controls.Find("toolStrip", true)[0];
+                toolStrip.Items["buttonPhotos"].PerformClick();
+                toolStrip.Items["buttonAllMedia"].PerformClick();
+                TestTree.Pump(() => list.MediaCollection.Count == 2, 1500);
 
                 Assert.Equal(2, list.MediaCollection.Count);
             }

@@ -357,8 +357,8 @@ namespace FTM.Media.Views.Internal
 
         private void MoveItemsForward(int insertIndex)
         {
-            // Get the ordered ids
-            var idList = ToSortedIDList();
+            // Get the ids in the list's current order
+            var idList = ToList().Select(m => (int)m.ID).ToList();
             foreach (var media in _selectedList)
             {
                 var oldIndex = idList.IndexOf(media.ID);
@@ -391,8 +391,8 @@ namespace FTM.Media.Views.Internal
 
         private void MoveItemsBackward(int insertIndex)
         {
-            // Get the ordered ids
-            var idList = ToSortedIDList();
+            // Get the ids in the list's current order
+            var idList = ToList().Select(m => (int)m.ID).ToList();
 
             // start at the last selected item
             for (var si = _selectedList.Count - 1; si >= 0; si--)

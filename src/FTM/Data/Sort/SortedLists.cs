@@ -158,7 +158,8 @@ namespace FTM.Data.Sort
 
         public IEnumerable<IMedia> ToEnumerable() => Items.ToList();
 
-        public IList<int> GetOrderedIDs() => Items.Select(m => (int)m.ID).ToList();
+        // The list's automatic order: its sort without the manual positions.
+        public IList<int> GetOrderedIDs() => Items.OrderBy(m => m.ToString(), StringComparer.CurrentCultureIgnoreCase).ThenBy(m => (int)m.ID).Select(m => (int)m.ID).ToList();
 
         public FilteredIds GetFilteredIds() => new FilteredIds(_filter);
 
