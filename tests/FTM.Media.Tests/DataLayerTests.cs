@@ -144,7 +144,8 @@ namespace FTM.Media.Tests
                 Assert.Equal(new[] { 3, 2, 4, (int)added[0].ID, 1 }, all.GetOrderedIDs().ToArray());
                 ((IOrdered)tree.Data.Media.Get((MediaID)3)).Order = 1;
                 all.Update().Wait();
-                Assert.Equal(new[] { 2, 4, (int)added[0].ID, 1, 3 }, all.GetOrderedIDs().ToArray());
+                Assert.Equal(new[] { 2, 4, (int)added[0].ID, 1, 3 }, all.ToEnumerable().Select(m => (int)m.ID).ToArray());
+                Assert.Equal(new[] { 3, 2, 4, (int)added[0].ID, 1 }, all.GetOrderedIDs().ToArray());
             }
         }
     }
