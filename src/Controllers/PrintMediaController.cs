@@ -109,6 +109,10 @@ namespace FTM.Media.Controllers
 			{
 				Font printFont = FTMApplicationContext.Instance.MainForm.Font;
 
+				// Mono's printer graphics draw text in points, not in the hundredths of an inch of the page: scale the text to the page.
+				if (Type.GetType("Mono.Runtime") != null)
+					args.Graphics.Transform = new System.Drawing.Drawing2D.Matrix(0.72f, 0, 0, 0.72f, 0, 0);
+
 				int charactersOnPage = 0;
 				int linesPerPage = 0;
 

@@ -1,6 +1,11 @@
 using System;
+using System.Drawing;
+using System.Drawing.Printing;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
+using FTM.Media.Controllers;
+using FTM.Shared;
 using Xunit;
 
 namespace FTM.Media.Tests
@@ -41,6 +46,38 @@ namespace FTM.Media.Tests
             finally
             {
                 Environment.SetEnvironmentVariable("CUPS_SERVER", server);
+            }
+        }
+
+        [Fact]
+        public void PrintText_APageDrawsOnThePaperAllTheTextItTakes()
+        {
+            // The paper as this platform's printer graphics has it: A4 at 72 dots an inch, a dot to the page unit.
+            var paper = new Bitmap(595, 842);
+            paper.SetResolution(72, 72);
+            var mainForm = FTMApplicationContext.Instance.MainForm;
+            FTMApplicationContext.Instance.MainForm = new Form();
+            try
+            {
+                using (var graphics = Graphics.FromImage(paper))
+                {
+                    graphics.Clear(Color.White);
+                    var controller = new PrintMediaController();
+                    var text = typeof(PrintMediaController).GetField("printText", BindingFlags.NonPublic | BindingFlags.Instance);
+                    text.SetValue(controller, string.Join("\r\n", Enumerable.Range(1, 180).Select(i => "Line " + i)));
+                    var page = new PrintPageEventArgs(graphics, new Rectangle(100, 100, 627, 969), new Rectangle(0, 0, 827, 1169), null);
+                    typeof(PrintMediaController).GetMethod("document_PrintPage", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(controller, new object[] { null, page });
+
+                    Assert.True(page.HasMorePages);
+                    var lowestInk = Enumerable.Range(0, paper.Height).Reverse().First(y => Enumerable.Range(0, paper.Width).Any(x => paper.GetPixel(x, y).R < 128));
+                    Assert.True(lowestInk < paper.Height - 36, "The page's text runs off the paper at row " + lowestInk);
+                }
+            }
+            finally
+            {
+                FTMApplicationContext.Instance.MainForm.Dispose();
+                FTMApplicationContext.Instance.MainForm = mainForm;
+                paper.Dispose();
             }
         }
     }
