@@ -10,7 +10,7 @@ namespace FTM.Media.Tests
 {
     public class BrowseMediaTests
     {
-        private static string[] Captions(Views.MediaListView list) =>
+        internal static string[] Captions(Views.MediaListView list) =>
             Enumerable.Range(0, list.MediaCollection.Count).Select(i => list.MediaCollection[i].Caption).ToArray();
 
         [Fact]

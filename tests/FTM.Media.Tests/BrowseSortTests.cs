@@ -6,9 +6,6 @@ namespace FTM.Media.Tests
 {
     public class BrowseSortTests
     {
-        private static string[] Captions(Views.MediaListView list) =>
-            Enumerable.Range(0, list.MediaCollection.Count).Select(i => list.MediaCollection[i].Caption).ToArray();
-
         [Fact]
         public void SortAfterAMove_OnAPersonListedDeep_PutsTheirDeepMediaBackInTheAutomaticOrder()
         {
@@ -20,12 +17,12 @@ namespace FTM.Media.Tests
                 var toolStrip = (ToolStrip)tab.Controls.Find("toolStrip", true)[0];
                 list.SelectedItems = new[] { list.MediaCollection[1] };
                 toolStrip.Items["forwardButton"].PerformClick();
-                Assert.Equal(new[] { "Emily, school portrait", "Birth record of Emily Smith" }, Captions(list));
+                Assert.Equal(new[] { "Emily, school portrait", "Birth record of Emily Smith" }, BrowseMediaTests.Captions(list));
 
                 toolStrip.Items["sortButton"].PerformClick();
                 TestTree.Pump(() => list.MediaCollection.Count == 2 && list.MediaCollection[0].Caption.StartsWith("Birth"), 1500);
 
-                Assert.Equal(new[] { "Birth record of Emily Smith", "Emily, school portrait" }, Captions(list));
+                Assert.Equal(new[] { "Birth record of Emily Smith", "Emily, school portrait" }, BrowseMediaTests.Captions(list));
                 var emily = tree.Reopen().People.GetAll().First(p => p.Name.ToString() == "Emily Smith");
                 var order = emily.Media.GetSortedAssociatedMedia(TaldaTor.Shared.Interfaces.MediaFileFilter.IncludeAll, true, true).Result;
                 Assert.Equal("Birth record of Emily Smith", order[0].Caption);
