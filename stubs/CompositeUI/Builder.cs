@@ -160,12 +160,10 @@ namespace Microsoft.Practices.CompositeUI
             Control control = form.ActiveControl;
             while (control is ContainerControl container && container.ActiveControl != null)
                 control = container.ActiveControl;
-            for (; control != null && control != form; control = control.Parent)
-            {
-                if (OwnerOf(control) != null)
-                    return OwnerOf(control);
-            }
-            return null;
+            WorkItem owner = null;
+            for (; owner == null && control != null && control != form; control = control.Parent)
+                owner = OwnerOf(control);
+            return owner;
         }
 
         private static void TrackActivation(Form form, WorkItem workItem)
