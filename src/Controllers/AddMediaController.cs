@@ -155,8 +155,8 @@ namespace FTM.Media.Controllers {
         /// <summary>
         /// Does nothing unless the data service is a NextDBProvider with a tree sync id. For each
         /// tagged photo, every linked-person pair whose sync id matches this tree links the
-        /// database item to that person. If the person or the media item cannot be found, break
-        /// abandons the remaining pairs of that file and moves on to the next file.
+        /// database item to that person. A person who cannot be found is skipped; if the media item
+        /// cannot be found, break abandons the remaining pairs of that file and moves on to the next file.
         /// </summary>
         private void LinkMediaToAWLinkedPeople(IEnumerable<string> mediaFileList) {
             var treeSyncId = (DataService as NextDBProvider)?.NextDB?.TreeVaultJournalJournalProvider?.SyncId;
@@ -174,7 +174,7 @@ namespace FTM.Media.Controllers {
                                 // it is cast down here.
                                 var linkedPerson = DataService.People.Get((int)linkedPersonId) as IMediaContainer;
                                 if(linkedPerson == null)
-                                    break;
+                                    continue;
                                 if(mediaItem == null)
                                     break;
                                 var medias = new List<IMedia>() { mediaItem };
