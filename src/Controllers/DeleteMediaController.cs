@@ -72,6 +72,10 @@ namespace FTM.Media.Controllers
 
                 if (dialogResult == DialogResult.Yes || nonExistinMediaList.Any() || (existingMediaList.Any() && SupressWarnings))
                 {
+                    if (dialogResult != DialogResult.Yes && !SupressWarnings && existingMediaList.Any())
+                    {
+                        MediaList = nonExistinMediaList.ToList();
+                    }
                     var thread = new System.Threading.Thread(DeleteItems);
                     thread.CurrentUICulture = System.Threading.Thread.CurrentThread.CurrentUICulture;
                     thread.IsBackground = true;
@@ -86,11 +90,16 @@ namespace FTM.Media.Controllers
                     {
                         _progressDlg.ShowDialog();
                     }
+                    _progressDlg.Canceled -= CancelBackup;
+                    if (!thread.IsAlive)
+                    {
+                        _progressDlg.Dispose();
+                    }
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-
+                MessageBox.Show(ex.Message, GlobalStrings.DeleteMedia, MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
         }
         private void DeleteItems(object deleteFilesObj)
@@ -146,11 +155,12 @@ namespace FTM.Media.Controllers
                         }));
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
                 _progressDlg.BeginInvoke(new MethodInvoker(() =>
                 {
                     _progressDlg.Close();
+                    MessageBox.Show(ex.Message, GlobalStrings.DeleteMedia, MessageBoxButtons.OK, MessageBoxIcon.Error);
                 }));
             }
 
