@@ -209,6 +209,14 @@ namespace FTM.Media.Controllers
             {
                 return citation.ID;
             }
+            if (mediaContainer is IRelationship relat)
+            {
+                return relat.ID;
+            }
+            if (mediaContainer is IMasterSource msource)
+            {
+                return msource.ID;
+            }
             return 0;
         }
     }
