@@ -67,12 +67,16 @@ namespace FTM.Media.Controllers
 								    var fz = new FastZip();
 								    const string filter = @"\.tap$";
 
+								    var albumDir = Path.Combine(picasaDir, Guid.NewGuid().ToString("N"));
+								    Directory.CreateDirectory(albumDir);
+
 								    using (var inputStream = File.OpenRead(mediaFile))
-									    fz.ExtractZip(inputStream, picasaDir, FastZip.Overwrite.Always, null, filter,
+									    fz.ExtractZip(inputStream, albumDir, FastZip.Overwrite.Always, null, filter,
 										    null, false, true, false);
 
-							        var extracted = Directory.GetFiles(picasaDir);
+							        var extracted = Directory.GetFiles(albumDir);
 							        mediaFiles.RemoveAt(i);
+							        i--;
                                     mediaFiles.AddRange(extracted);
 							    }
 							    catch (Exception)
@@ -83,19 +87,24 @@ namespace FTM.Media.Controllers
 					    }
 					    #endregion
 
-					    var copyResults = CopyFiles(mediaFiles, !AllowLinking);
-
-					    if (copyResults?.Item1 != null)
+					    try
 					    {
-						    WorkItem.RootWorkItem.State["SelectedCategories"] = categoryList;
-						    AddItems(copyResults.Item1);
+						    var copyResults = CopyFiles(mediaFiles, !AllowLinking);
+
+						    if (copyResults?.Item1 != null)
+						    {
+							    WorkItem.RootWorkItem.State["SelectedCategories"] = categoryList;
+							    AddItems(copyResults.Item1);
+						    }
 					    }
-
-                        // Reselect the previously selected media if nothing has been added
-                        if (SelectedMedia == null)
+					    finally
 					    {
-						    SelectedMedia = currSelectedMedia;
-						    WorkItem.State["MediaAddCancelled"] = true;
+						    // Reselect the previously selected media if nothing has been added
+						    if (SelectedMedia == null)
+						    {
+							    SelectedMedia = currSelectedMedia;
+							    WorkItem.State["MediaAddCancelled"] = true;
+						    }
 					    }
 				    }
 				    else
