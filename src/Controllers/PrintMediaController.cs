@@ -16,6 +16,7 @@ namespace FTM.Media.Controllers
 		private IMedia mediaItem;
 		private string printText;
 		private bool isImage;
+		private PrinterSettings printerSettings;
 
 		public override void Run()
 		{
@@ -28,7 +29,7 @@ namespace FTM.Media.Controllers
 
 				isImage = ImageUtils.IsImage(mediaItem.Filename);
 				string ext = Path.GetExtension(mediaItem.Filename);
-				bool isText = ext.EndsWith("txt") || ext.EndsWith("rtf");
+				bool isText = ext.EndsWith("txt", StringComparison.OrdinalIgnoreCase) || ext.EndsWith("rtf", StringComparison.OrdinalIgnoreCase);
 
 				if (isImage || isText)
 				{
@@ -37,7 +38,10 @@ namespace FTM.Media.Controllers
 						dlg.AllowPrintToFile = true;
 						dlg.UseEXDialog = true;
 						if (dlg.ShowDialog() == DialogResult.OK)
+						{
+							printerSettings = dlg.PrinterSettings;
 							PrintDefault();
+						}
 					}
 				}
 				else
@@ -70,6 +74,8 @@ namespace FTM.Media.Controllers
 
 				document = new PrintDocument();
 				document.DocumentName = Path.GetFileName(mediaItem.Filename);
+				if (printerSettings != null)
+					document.PrinterSettings = printerSettings;
 				document.PrintPage += document_PrintPage;
 				document.Print();
 			}
