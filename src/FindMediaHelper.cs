@@ -224,7 +224,7 @@ namespace FTM.Media
         /// <summary>
         /// Returns the path the record should use. Under AlwaysCopy it is the copied path. Under
         /// AlwaysLink it is the found path unchanged. Under WarningEveryTime, once the dialog is
-        /// accepted, it is the copied path. An empty string means no change, for example when the
+        /// accepted, it is the copied or the found path, as chosen. An empty string means no change, for example when the
         /// dialog is cancelled or the setting has another value, and FindMedia then keeps the old
         /// path.
         /// </summary>
@@ -246,7 +246,7 @@ namespace FTM.Media
                 // ask user if they want to use category
                 if (SelectSaveTypeDlg(workItem, foundFilename))
                 {
-                    correctedFile = CopyFile(workItem, foundFilename);
+                    correctedFile = Settings.Default.CopyMediaFilesDefault ? CopyFile(workItem, foundFilename) : foundFilename;
                 }
             }
 
