@@ -131,6 +131,7 @@ namespace MPEG4
         public uint ReadUInt32()
         {
             byte[] bytes = ReadBytes(4);
+            if (bytes.Length < 4) throw new EndOfStreamException();
             Array.Reverse(bytes);
             return BitConverter.ToUInt32(bytes, 0);
         }
@@ -142,6 +143,7 @@ namespace MPEG4
         public ulong ReadUInt64()
         {
             byte[] bytes = ReadBytes(8);
+            if (bytes.Length < 8) throw new EndOfStreamException();
             Array.Reverse(bytes);
             return BitConverter.ToUInt64(bytes, 0);
         }
@@ -153,6 +155,7 @@ namespace MPEG4
         public double ReadFixedPoint1616()
         {
             byte[] bytes = ReadBytes(4);
+            if (bytes.Length < 4) throw new EndOfStreamException();
             Array.Reverse(bytes);
             return BitConverter.ToInt32(bytes, 0) / (double)0x10000;
         }
