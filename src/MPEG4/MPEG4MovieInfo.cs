@@ -202,14 +202,24 @@ namespace MPEG4
 
             boxLength -= 8;
 
-            r.SkipBytes(12);
-            boxLength -= 12;
+            uint versionAndFlags = r.ReadUInt32();
+            boxLength -= 4;
+
+            bool isVersion1 = (versionAndFlags >> 24) == 1;
+            long timesLength = isVersion1 ? 16 : 8;
+            r.SkipBytes(timesLength);
+            boxLength -= timesLength;
 
             _movieTimeScale = r.ReadUInt32();
             boxLength -= 4;
             
-            uint movieDuration = r.ReadUInt32();
+            ulong movieDuration = r.ReadUInt32();
             boxLength -= 4;
+            if (isVersion1)
+            {
+                movieDuration = (movieDuration << 32) | r.ReadUInt32();
+                boxLength -= 4;
+            }
             
             double movieLength = (double)movieDuration / (double)_movieTimeScale;
 
