@@ -57,6 +57,10 @@ namespace FTM.Media
 
         public bool ReadData(string filename)
         {
+            Caption = null;
+            Description = null;
+            Date = null;
+
             try
             {
                 // Files in other formats skip decoding entirely.
