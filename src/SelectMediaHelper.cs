@@ -49,6 +49,7 @@ namespace FTM.Media
 
                 // Provide support to send the user to help file
 
+                fileDialog.ShowHelp = true;
                 fileDialog.HelpRequest += new System.EventHandler(Dialog_HelpRequest);
 
                 if (string.IsNullOrEmpty(Filename))
