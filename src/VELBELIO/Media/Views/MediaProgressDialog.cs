@@ -6,6 +6,7 @@
  */
 using System;
 using System.ComponentModel;
+using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Forms;
 using FTM.Media;
@@ -37,9 +38,10 @@ namespace VELBELIO.Media.Views
                 _vm.Message = labelMessage.Text;
             // Continuations are attached before Start so each outcome maps to one result (OK,
             // Abort or Cancel); Start throws if the task was already started.
-            _vm.Task.ContinueWith(t => Completed(), TaskContinuationOptions.OnlyOnRanToCompletion);
-            _vm.Task.ContinueWith(t => Faulted(), TaskContinuationOptions.OnlyOnFaulted);
-            _vm.Task.ContinueWith(t => Cancelled(), TaskContinuationOptions.OnlyOnCanceled);
+            var uiScheduler = TaskScheduler.FromCurrentSynchronizationContext();
+            _vm.Task.ContinueWith(t => Completed(), CancellationToken.None, TaskContinuationOptions.OnlyOnRanToCompletion, uiScheduler);
+            _vm.Task.ContinueWith(t => Faulted(), CancellationToken.None, TaskContinuationOptions.OnlyOnFaulted, uiScheduler);
+            _vm.Task.ContinueWith(t => Cancelled(), CancellationToken.None, TaskContinuationOptions.OnlyOnCanceled, uiScheduler);
             _vm.Task.Start();
             TopMost = false;
         }
