@@ -146,6 +146,7 @@ namespace FTM.Media.Views
             catch
             {
                 LastAwalkfile = null;
+                throw;
             }
         }
 
