@@ -1072,7 +1072,7 @@ namespace FTM.Media.Views
         screenCenterX = screenCenterX - scaledRadius - textWidth;
         screenCenterY -= textHeight / 2.0;
       }
-      else if (screenCenterX - scaledRadius - textWidth <= PlayerWidth)
+      else if (screenCenterX + scaledRadius + textWidth <= PlayerWidth)
       {
         screenCenterX += scaledRadius;
         screenCenterY -= textHeight / 2.0;
@@ -1141,6 +1141,7 @@ namespace FTM.Media.Views
       }
       catch (Exception exception)
       {
+        PhotoImage = null;
       }
     }
     private void ReScaleImage()
@@ -1167,8 +1168,7 @@ namespace FTM.Media.Views
         soundItem.X = x;
         soundItem.Y = y;
         soundItem.Radius = r;
-        if (soundItem.SoundItemZoomState == SoundItemZoomState.UnZoomed 
-            || soundItem.SoundItemZoomState == SoundItemZoomState.Zoomed)
+        if (soundItem.SoundItemZoomState == SoundItemZoomState.Zoomed)
         {
           var newPosition = CalculateTitlePosition(soundItem);
           SpotTextVM.SetPosition(newPosition);
@@ -1211,7 +1211,7 @@ namespace FTM.Media.Views
           var r = k * relativeRadius;
           var center = centerStr.Trim('{').Trim('}').Split(',').Select(b => double.Parse(b, CultureInfo.InvariantCulture)).ToArray();
           if (center.Length < 2)
-            return;
+            continue;
           var x = center[0] + ScaledImageWidth / k * 0.5;
           var y = center[1] + ScaledImageHeight / k * 0.5;
           var newx = x * k - r;
