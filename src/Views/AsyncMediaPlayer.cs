@@ -108,6 +108,7 @@ namespace FTM.Media.Views
                 _openWaitCts?.Cancel();
             });
 
+            _mediaInfo = null;
             try
             {
                 _mediaInfo = MPEG4.MPEG4MovieInfo.ReadMovieInfo(audioFilePath);
@@ -138,6 +139,7 @@ namespace FTM.Media.Views
             }
             _pausedWaitTask = null;
 
+            _openedWaitTask = null;
             _openedWaitTask = MediaOpenedWaitTask(_openWaitCts.Token).ContinueWith(t =>
             {
                 reg.Dispose();
@@ -317,7 +319,7 @@ namespace FTM.Media.Views
                 _mediaPlayer.MediaOpened -= OnMediaOpened;
                 _mediaPlayer.MediaFailed -= OnMediaFailed;
   
-                return !t.IsFaulted && !t.IsCanceled;
+                return State.HasFlag(SoundPlayerState.Opened);
             }, CancellationToken.None, TaskContinuationOptions.None, TaskScheduler.FromCurrentSynchronizationContext());
 
             return _openedWaitTask;
@@ -451,7 +453,7 @@ namespace FTM.Media.Views
             return _playWaitTask;
         }
 
-        private Task GetFakePlayingTask(CancellationToken token) => Task.Run(async () =>
+        private Task GetFakePlayingTask(CancellationToken token) => Task.Factory.StartNew(async () =>
         {
             while (!token.IsCancellationRequested)
             {
@@ -483,17 +485,20 @@ namespace FTM.Media.Views
                     break;
                 }
             }
-        }, token);
+        }, token, TaskCreationOptions.None, TaskScheduler.FromCurrentSynchronizationContext()).Unwrap();
 
         private Task MediaPausedWaitTask(CancellationToken token)
         {
+            var cts = _pauseWaitCts;
             _pausedWaitTask = Task.Delay(Timeout.Infinite, token).ContinueWith(task =>
             {
+                if (_pauseWaitCts != cts) return;
+
                 _pauseWaitCts?.Cancel();
                 _pauseWaitCts?.Dispose();
                 _pauseWaitCts = null;
 
-            }, CancellationToken.None);
+            }, CancellationToken.None, TaskContinuationOptions.None, TaskScheduler.FromCurrentSynchronizationContext());
 
             return _pausedWaitTask;
         }
