@@ -150,7 +150,7 @@ namespace FTM.Media.Views.CropMediaDialog
 		{
 			var activeWork = ((Microsoft.Practices.SmartClient.Library.WorkItemActivationService)WorkItem.Services.Get<IWorkItemActivationService>()).ActiveWorkItem;
 
-			using (new Microsoft.Practices.SmartClient.Library.VolatileState(WorkItem.State))
+			using (new Microsoft.Practices.SmartClient.Library.VolatileState(activeWork.State))
 			{
 				activeWork.State["SelectedMedia"] = new List<IMedia> { _sourceMedia };
 				activeWork.Commands["MediaOpenMedia"].Status = Microsoft.Practices.CompositeUI.Commands.CommandStatus.Enabled;
@@ -247,10 +247,15 @@ namespace FTM.Media.Views.CropMediaDialog
 			if (media is IMediaServiceContainer container)
 				container.GetHashService()?.EnableCalculation();
 
+			var previousMedia = _sourceMedia;
 			_sourceMedia = media;
 			var cropMediaModel = new Model.CropMediaDialogModel(this, _sourceMedia);
 			if (!cropMediaModel.HasValidPicture)
+			{
+				cropMediaModel.Dispose();
+				_sourceMedia = previousMedia;
 				return null;
+			}
 
 			var viewModel = new CropMediaDialogViewModel(cropMediaModel);
 			_cropMediaModel?.Dispose();
