@@ -59,7 +59,7 @@ namespace FTM.Media.Views.CropMediaDialog.Model
         /// Cropped profile picture exist
         /// ignore in case when new picture just set
         /// </summary>
-        public bool IsExistProfilePicture => !string.IsNullOrEmpty(_cacheFilePath) && IsEditMode;
+        public bool IsExistProfilePicture => !string.IsNullOrEmpty(_cacheFilePath) && !IsEditMode;
 
         public Rect CropRect => _cropRect ?? Rect.Empty;
         public BitmapSource ImageSource => _imageManager.ImageSource;
