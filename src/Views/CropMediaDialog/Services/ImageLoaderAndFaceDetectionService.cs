@@ -82,6 +82,11 @@ namespace FTM.Media.Views.CropMediaDialog.Services
                 })
                 .ContinueWith(i =>
                 {
+                    if (i.IsFaulted)
+                    {
+                        i.Exception?.Handle(e => true);
+                        return;
+                    }
                     _imageLoaded = true;
                     OnImageLoaded(i.Result);
                 }, _currentTaskScheduler);
