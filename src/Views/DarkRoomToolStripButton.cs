@@ -54,6 +54,7 @@ namespace FTM.Media.Views
 			System.ComponentModel.ComponentResourceManager resourceMan = new System.ComponentModel.ComponentResourceManager(typeof(MediaViewer));
 			string txt = resourceMan.GetString("PhotoDarkroom");
 			g.DrawString( txt, this.Font, drawBrush, x, y );
+			drawBrush.Dispose();
 		}
 	}
 }
