@@ -67,16 +67,18 @@ namespace FTM.Media.Views
 				return;
 			}
 			Rectangle buttonBounds = new Rectangle(Point.Empty, item.Size);
-			System.Drawing.StringFormat format = new System.Drawing.StringFormat
+			using ( System.Drawing.StringFormat format = new System.Drawing.StringFormat
 			{
 				LineAlignment = System.Drawing.StringAlignment.Center,
 				Alignment = System.Drawing.StringAlignment.Center
-			};
+			} )
+			using ( System.Drawing.SolidBrush textBrush = new System.Drawing.SolidBrush( item.ForeColor ) ) {
 			e.Graphics.DrawString( item.Text, item.Font, 
-								   new System.Drawing.SolidBrush( item.ForeColor ), 
+								   textBrush, 
 								   buttonBounds,
 								   format
 								  );
+			}
 		}
 
 		#region Helpers
@@ -99,18 +101,20 @@ namespace FTM.Media.Views
 			System.Drawing.Point ptTop = new System.Drawing.Point(10, 0);
 			System.Drawing.Point ptRight = new System.Drawing.Point(10, bounds.Height + 1);
 
-			System.Drawing.Drawing2D.LinearGradientBrush backgroundBrush =
-				new System.Drawing.Drawing2D.LinearGradientBrush(ptTop, ptRight, color1, color2);
+			using ( System.Drawing.Drawing2D.LinearGradientBrush backgroundBrush =
+				new System.Drawing.Drawing2D.LinearGradientBrush(ptTop, ptRight, color1, color2) ) {
 
 			//
 			// Fill the rounded rectangle path
 			//
-			GraphicsPath roundRect = CreateRoundedRectPath( bounds.X,
+			using ( GraphicsPath roundRect = CreateRoundedRectPath( bounds.X,
 															bounds.Y,
 															bounds.Width,
 															bounds.Height,
-															CornerRadius);
+															CornerRadius) ) {
 			g.FillPath( backgroundBrush, roundRect );
+			}
+			}
 		}
 
 		internal static void DrawButtonBorder( Graphics g, bool enabled, Rectangle bounds ) {
@@ -120,30 +124,35 @@ namespace FTM.Media.Views
 			System.Drawing.Point ptTop = new System.Drawing.Point(10, 0);
 			System.Drawing.Point ptRight = new System.Drawing.Point(10, bounds.Height + 1);
 
-			System.Drawing.Pen borderPen = new System.Drawing.Pen(
-				new System.Drawing.Drawing2D.LinearGradientBrush(ptTop, ptRight, color1, color2),
-				penSize);
+			using ( System.Drawing.Drawing2D.LinearGradientBrush borderBrush =
+				new System.Drawing.Drawing2D.LinearGradientBrush(ptTop, ptRight, color1, color2) )
+			using ( System.Drawing.Pen borderPen = new System.Drawing.Pen(
+				borderBrush,
+				penSize) ) {
 
 			//
 			// Draw the rounded rectangle path as border
 			//
-			GraphicsPath roundRect = CreateRoundedRectPath(bounds.X,
+			using ( GraphicsPath roundRect = CreateRoundedRectPath(bounds.X,
 															bounds.Y,
 															bounds.Width,
 															bounds.Height,
-															CornerRadius);
+															CornerRadius) ) {
 
 			g.DrawPath(borderPen, roundRect);
+			}
+			}
 		}
 
 		internal static void DrawButtonFlare( Graphics g, bool enabled, Rectangle bounds ) {
 			int penSize = 1;
-			System.Drawing.Pen flarePen = new System.Drawing.Pen(
-				new System.Drawing.SolidBrush(	enabled == false 
+			using ( System.Drawing.SolidBrush flareBrush = new System.Drawing.SolidBrush(	enabled == false 
 												? System.Drawing.Color.FromArgb(206, 206, 194) 
 												: System.Drawing.Color.FromArgb(251, 235, 188)
-											 ),
-				penSize);
+											 ) )
+			using ( System.Drawing.Pen flarePen = new System.Drawing.Pen(
+				flareBrush,
+				penSize) ) {
 
 			int x1 = bounds.Left + CornerRadius;
 			int y1 = bounds.Top + penSize;
@@ -151,6 +160,7 @@ namespace FTM.Media.Views
 			int y2 = y1;
 
 			g.DrawLine( flarePen, x1, y1, x2, y2 );
+			}
 		}
 
 		private static GraphicsPath CreateRoundedRectPath( int x, int y, int width, int height, int radius ) {
