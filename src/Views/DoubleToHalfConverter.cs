@@ -15,7 +15,7 @@ namespace FTM.Media.Views
         {
             var dValue = value as double?;
 
-            double.TryParse(parameter as string ?? "1", out double dParam);
+            double.TryParse(parameter as string ?? "1", NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out double dParam);
 
             return dValue / 2 * dParam;
         }
@@ -24,7 +24,7 @@ namespace FTM.Media.Views
         {
             var dValue = value as double?;
 
-            double.TryParse(parameter as string ?? "1", out double dParam);
+            double.TryParse(parameter as string ?? "1", NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out double dParam);
 
             return dValue * 2 *  dParam;
         }
