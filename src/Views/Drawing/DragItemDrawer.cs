@@ -168,9 +168,11 @@ namespace FTM.Media.Views.Drawing
 
                     // Draw white background to avoid drawing shadow behind item image ...
                     float shadowOffset = -this.ShadowOffset;
-                    Matrix m = new Matrix();
-                    m.Translate(shadowOffset, shadowOffset);
-                    graphicsPath.Transform(m);
+                    using (Matrix m = new Matrix())
+                    {
+                        m.Translate(shadowOffset, shadowOffset);
+                        graphicsPath.Transform(m);
+                    }
                     graphics.FillPath(Brushes.White, graphicsPath);
 
                     // Draw black background ...
