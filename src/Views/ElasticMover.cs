@@ -24,7 +24,8 @@ namespace FTM.Media.Views
     {
         #region static
 
-        private static double _currentScaleFactor = 1;
+        private static readonly DependencyProperty CurrentScaleFactorProperty =
+            DependencyProperty.RegisterAttached("CurrentScaleFactor", typeof(double), typeof(ElasticMover), new PropertyMetadata(1.0));
         private const double DefaultScaleFactor = 1.0;
         private static Dictionary<UIElement, Point> _pointDictionary = new Dictionary<UIElement, Point>();
         private static TimeSpan AnimationDuration { get; } = TimeSpan.FromMilliseconds(500);
@@ -166,14 +167,15 @@ namespace FTM.Media.Views
 
         private static double GetNewScaleFactor(double scrollDelta, DependencyObject o)
         {
-            double newScaleFactor = _currentScaleFactor;
+            double currentScaleFactor = (double)o.GetValue(CurrentScaleFactorProperty);
+            double newScaleFactor = currentScaleFactor;
             double scaleFactorDeltaOnMousewheel = GetWheelZoomDelta(o);
             var maxScaleFactor = GetZoomMax(o);
-            if (scrollDelta > 0 && _currentScaleFactor < maxScaleFactor)
+            if (scrollDelta > 0 && currentScaleFactor < maxScaleFactor)
             {
                 newScaleFactor += scaleFactorDeltaOnMousewheel;
             }
-            if (scrollDelta < 0 && _currentScaleFactor > DefaultScaleFactor)
+            if (scrollDelta < 0 && currentScaleFactor > DefaultScaleFactor)
             {
                 newScaleFactor -= scaleFactorDeltaOnMousewheel;
             }
@@ -249,7 +251,11 @@ namespace FTM.Media.Views
             CreateOrResetAnimation(ref _zoomChangeCenterYAnimation, scaleTransform.CenterY, mousewheelPosition.Y,
                                    AnimationDuration);
 
-            _currentScaleFactor = newScaleFactor;
+            if (newScaleFactor <= DefaultScaleFactor && newScaleFactor < (double)element.GetValue(CurrentScaleFactorProperty))
+            {
+                ResetMove(element);
+            }
+            element.SetValue(CurrentScaleFactorProperty, newScaleFactor);
 
             scaleTransform.BeginAnimation(ScaleTransform.ScaleXProperty, _zoomAnimation);
             scaleTransform.BeginAnimation(ScaleTransform.ScaleYProperty, _zoomAnimation);
@@ -268,7 +274,7 @@ namespace FTM.Media.Views
             CreateOrResetAnimation(ref _zoomChangeCenterXAnimation, scaleTransform.CenterX, 0, AnimationDuration);
             CreateOrResetAnimation(ref _zoomChangeCenterYAnimation, scaleTransform.CenterY, 0, AnimationDuration);
 
-            _currentScaleFactor = DefaultScaleFactor;
+            control.SetValue(CurrentScaleFactorProperty, DefaultScaleFactor);
             scaleTransform.BeginAnimation(ScaleTransform.ScaleXProperty, _zoomAnimation);
             scaleTransform.BeginAnimation(ScaleTransform.ScaleYProperty, _zoomAnimation);
             scaleTransform.BeginAnimation(ScaleTransform.CenterXProperty, _zoomChangeCenterXAnimation);
@@ -372,6 +378,7 @@ namespace FTM.Media.Views
             if (e.LeftButton != MouseButtonState.Pressed)
             {
                 SetIsMoving(sender as UIElement, false);
+                _pointDictionary.Remove(sender as UIElement);
             }
         }
 
