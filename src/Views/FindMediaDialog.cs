@@ -30,6 +30,7 @@ namespace FTM.Media.Views
 
         private CancellationTokenSource _refreshCts;
         private CancellationTokenSource _initViewCts;
+        private Task _refreshTask;
 
         private System.ComponentModel.IContainer components;
         private System.Windows.Forms.ListView lstLists;
@@ -183,6 +184,8 @@ namespace FTM.Media.Views
             else
             {
                 cbxViewBy.SelectedIndex = viewByObject;
+                _refreshTask?.ContinueWith(t =>
+                {
                 string objectValue = _dialogPresenter.GetObjectValue(_dialogPresenter.SelectedObject);
                 int index = 0;
                 if (int.TryParse(objectValue, out index) && index >= 0 && index < lstLists.Items.Count)
@@ -212,12 +215,13 @@ namespace FTM.Media.Views
                         {
                             lstLists.Items[lstLists.Items.Count - 1].Selected = true;
                         }
-                        else
+                        else if (SelectedPerson == null)
                         {
                             lstLists.Items[0].Selected = true;
                         }
                     }
                 }
+                }, CancellationToken.None, TaskContinuationOptions.OnlyOnRanToCompletion, TaskScheduler.FromCurrentSynchronizationContext());
             }
 
             Cursor = cursor;
@@ -471,6 +475,7 @@ namespace FTM.Media.Views
             _initViewCts?.Cancel();
             _initViewCts?.Dispose();
             _initViewCts = new CancellationTokenSource();
+            CancellationToken initViewToken = _initViewCts.Token;
 
             getMediaTask.IgnoreExceptions().ContinueWith(task =>
             {
@@ -485,9 +490,9 @@ namespace FTM.Media.Views
                         labelNoItems.Visible = numUsed == 0 && AddMediaEnabled;
 
                         this.Cursor = Cursors.Default;
-                    }, _initViewCts.Token, TaskContinuationOptions.OnlyOnRanToCompletion, TaskScheduler.FromCurrentSynchronizationContext());
+                    }, initViewToken, TaskContinuationOptions.OnlyOnRanToCompletion, TaskScheduler.FromCurrentSynchronizationContext());
                 }
-            }, CancellationToken.None, TaskContinuationOptions.OnlyOnRanToCompletion, TaskScheduler.FromCurrentSynchronizationContext());
+            }, initViewToken, TaskContinuationOptions.OnlyOnRanToCompletion, TaskScheduler.FromCurrentSynchronizationContext());
         }
 
         private bool assertShown = false;
@@ -574,9 +579,9 @@ namespace FTM.Media.Views
 
                                 IMediaContainer mc = person as IMediaContainer;
                                 ScheduleHasItems(args, mc);
-                            }
 
-                            _dialogPresenter.CachedPersonItems.Add(args.ItemIndex, args.Item);
+                                _dialogPresenter.CachedPersonItems.Add(args.ItemIndex, args.Item);
+                            }
                         }
                         else
                         {
@@ -602,9 +607,9 @@ namespace FTM.Media.Views
 
                                 IMediaContainer mc = person as IMediaContainer;
                                 ScheduleHasItems(args, mc);
-                            }
 
-                            _dialogPresenter.CachedFamilyItems.Add(args.ItemIndex, args.Item);
+                                _dialogPresenter.CachedFamilyItems.Add(args.ItemIndex, args.Item);
+                            }
                         }
                         else
                         {
@@ -714,7 +719,8 @@ namespace FTM.Media.Views
         
         private void cbxViewBy_SelectedIndexChanged(object sender, EventArgs args)
         {
-            RefreshList((MediaListFilterType)cbxViewBy.SelectedIndex).IgnoreExceptions();
+            _refreshTask = RefreshList((MediaListFilterType)cbxViewBy.SelectedIndex);
+            _refreshTask.IgnoreExceptions();
             _currentlySelectedListByIndex = cbxViewBy.SelectedIndex;
         }
 
