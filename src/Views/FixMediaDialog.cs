@@ -105,7 +105,7 @@ namespace FTM.Media.Views
             innerFixScrewedUpMedia();
         }
 
-        private void innerFixScrewedUpMedia()
+        private async void innerFixScrewedUpMedia()
         {
             ChangeTexts(0);
 
@@ -123,7 +123,11 @@ namespace FTM.Media.Views
 
             labelCurrentOperation.Text = GlobalStrings.AnalyzingMedia;
             progressBarCurrentFile.Style = ProgressBarStyle.Marquee;
-            Endpoint[] urls = _presenter.GetUrlsChunked(pidList.ToList());
+            Endpoint[] urls = await System.Threading.Tasks.Task.Run(() => _presenter.GetUrlsChunked(pidList.ToList()));
+            if (IsDisposed)
+            {
+                return;
+            }
             progressBarCurrentFile.Style = ProgressBarStyle.Continuous;
             
 
@@ -152,6 +156,13 @@ namespace FTM.Media.Views
                 {
                     linkTable.Add(pid, url);
                 }
+            }
+
+            if (linkTable.Count == 0)
+            {
+                // Did not receive any URLS
+                CloseDialog(GlobalStrings.NoImagesToDownload);
+                return;
             }
 
             backgroundWorker1.RunWorkerAsync(linkTable);
@@ -321,6 +332,12 @@ namespace FTM.Media.Views
 
         void backgroundWorker1_RunWorkerCompleted(object sender, System.ComponentModel.RunWorkerCompletedEventArgs e)
         {
+            if (e.Error != null && !IsDisposed)
+            {
+                this.DialogResult = DialogResult.Abort;
+                CloseDialog(e.Error.Message);
+                return;
+            }
             this.DialogResult = _cancelled ? DialogResult.Cancel : DialogResult.OK;
 
             CloseDialog("");
@@ -447,11 +464,17 @@ namespace FTM.Media.Views
                 {
                     try
                     {
-                        results.AddRange(GetUrls(current));
+                        Endpoint[] chunk = GetUrls(current);
+                        if (chunk == null || chunk.Length != current.Count)
+                        {
+                            chunk = new Endpoint[current.Count];
+                        }
+                        results.AddRange(chunk);
                     }
                     catch
                     {
                         // Server probably disabled; ignore and continue
+                        results.AddRange(new Endpoint[current.Count]);
                     }
                     finally
                     {
