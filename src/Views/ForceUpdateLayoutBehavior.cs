@@ -26,6 +26,7 @@ namespace FTM.Media.Views
       if (behavior == null) return;
 
       var textBlock = behavior.AssociatedObject;
+      if (textBlock == null) return;
       textBlock.Text = behavior.Text;
       // UpdateLayout measures and arranges synchronously instead of waiting for the dispatcher's
       // layout pass.
