@@ -266,7 +266,10 @@ namespace FTM.Media.Views
         /// </summary>
         private void UpdateDataPanels()
         {
+            Control[] oldPanels = _factControlPanel.Controls.Cast<Control>().ToArray();
             _factControlPanel.Controls.Clear();
+            foreach (Control oldPanel in oldPanels)
+                oldPanel.Dispose();
             IFactDisplayPanel last = null;
 
             if (listView1.SelectedItems.Count > 0)
