@@ -116,6 +116,8 @@ namespace FTM.Media.Views
 			_selectedPanel = null;
 			OnItemSelected();
 			panel1.Controls.Clear();
+			foreach (var oldPanel in _notePanels)
+				oldPanel.Dispose();
 			_notePanels.Clear();
 			var personContainer = person as INoteContainer;
 			var personNotes = personContainer.Notes.GetAll();
@@ -151,6 +153,7 @@ namespace FTM.Media.Views
 			panel1.Controls.AddRange(_notePanels.ToArray());
 
 			//Restore selection after re-opening
+			var restored = false;
 			if (selectedNote != null)
 			{
 				for (int i = 0; i < panel1.Controls.Count; i++)
@@ -159,12 +162,13 @@ namespace FTM.Media.Views
 					if ((panel.PanelObject as INote).ID == selectedNote.ID)
 					{
 						panel.Select();
+						restored = true;
 						break;
 					}
 				}
 			}
 
-			if (panel1.Controls.Count > 0)
+			if (!restored && panel1.Controls.Count > 0)
 				panel1.Controls[panel1.Controls.Count - 1].Focus();
 		}
 
