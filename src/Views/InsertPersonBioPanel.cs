@@ -154,6 +154,8 @@ namespace FTM.Media.Views
 			if (this.Parent == null)
 				return;
 			panel1.Controls.Clear();
+			if (_bioPanel != null)
+				_bioPanel.Dispose();
 			InitBioPanel(person);
 			panel1.Controls.Add(_bioPanel);
 			if (_bioPanel.CanFocus)
@@ -172,6 +174,10 @@ namespace FTM.Media.Views
 		{
 			if (disposing)
 			{
+				timer.Stop();
+				timer.Tick -= timer_Tick;
+				timer.Dispose();
+
 				if (_bioPanel != null)
 				{
 					_bioPanel.MouseDown -= dataPanel_MouseDown;
