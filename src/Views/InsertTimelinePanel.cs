@@ -129,6 +129,10 @@ namespace FTM.Media.Views
                 return;
             }
 
+            foreach (Control oldPanel in panel1.Controls.Cast<Control>().ToList())
+            {
+                oldPanel.Dispose();
+            }
             panel1.Controls.Clear();
             int selectedRowIndex = 0;
 
@@ -484,8 +488,8 @@ namespace FTM.Media.Views
                                 if (child.Person.Birth.Date.Year != null)
                                 {
                                     tObject = new TaldaTor.Shared.Data.FactServiceAgent.TimelineEventItem(TaldaTor.Shared.Data.FactServiceAgent.TimelineEventType.Relative, child.Person.Birth, child.Person, null
-                                        , child.Person.Sex == TaldaTor.Shared.Interfaces.Sex.Male ? TaldaTor.Shared.StringExtensions.ToProper(TaldaTor.Shared.StringExtensions.ToKinship("D")) :
-                                        TaldaTor.Shared.StringExtensions.ToProper(TaldaTor.Shared.StringExtensions.ToKinship("S")));
+                                        , child.Person.Sex == TaldaTor.Shared.Interfaces.Sex.Male ? TaldaTor.Shared.StringExtensions.ToProper(TaldaTor.Shared.StringExtensions.ToKinship("S")) :
+                                        TaldaTor.Shared.StringExtensions.ToProper(TaldaTor.Shared.StringExtensions.ToKinship("D")));
                                     result.Add(tObject);
                                 }
                             }
@@ -495,8 +499,8 @@ namespace FTM.Media.Views
                                 if (child.Person.Marriage.Date.Year != null)
                                 {
                                     tObject = new TaldaTor.Shared.Data.FactServiceAgent.TimelineEventItem(TaldaTor.Shared.Data.FactServiceAgent.TimelineEventType.Relative, child.Person.Marriage, child.Person, null
-                                        , child.Person.Sex == TaldaTor.Shared.Interfaces.Sex.Male ? TaldaTor.Shared.StringExtensions.ToProper(TaldaTor.Shared.StringExtensions.ToKinship("D")) :
-                                        TaldaTor.Shared.StringExtensions.ToProper(TaldaTor.Shared.StringExtensions.ToKinship("S")));
+                                        , child.Person.Sex == TaldaTor.Shared.Interfaces.Sex.Male ? TaldaTor.Shared.StringExtensions.ToProper(TaldaTor.Shared.StringExtensions.ToKinship("S")) :
+                                        TaldaTor.Shared.StringExtensions.ToProper(TaldaTor.Shared.StringExtensions.ToKinship("D")));
                                     result.Add(tObject);
                                 } 
                             }
@@ -506,8 +510,8 @@ namespace FTM.Media.Views
                                 if (child.Person.Death.Date.Year != null)
                                 {
                                     tObject = new TaldaTor.Shared.Data.FactServiceAgent.TimelineEventItem(TaldaTor.Shared.Data.FactServiceAgent.TimelineEventType.Relative, child.Person.Death, child.Person, null
-                                        , child.Person.Sex == TaldaTor.Shared.Interfaces.Sex.Male ? TaldaTor.Shared.StringExtensions.ToProper(TaldaTor.Shared.StringExtensions.ToKinship("D")) :
-                                        TaldaTor.Shared.StringExtensions.ToProper(TaldaTor.Shared.StringExtensions.ToKinship("S")));
+                                        , child.Person.Sex == TaldaTor.Shared.Interfaces.Sex.Male ? TaldaTor.Shared.StringExtensions.ToProper(TaldaTor.Shared.StringExtensions.ToKinship("S")) :
+                                        TaldaTor.Shared.StringExtensions.ToProper(TaldaTor.Shared.StringExtensions.ToKinship("D")));
                                     result.Add(tObject);
                                 } 
                             }
@@ -600,6 +604,10 @@ namespace FTM.Media.Views
             if (null == dataGridView1.SelectedRows[0].Tag)
             {
                 return;
+            }
+            foreach (Control oldPanel in panel1.Controls.Cast<Control>().ToList())
+            {
+                oldPanel.Dispose();
             }
             panel1.Controls.Clear();
 
