@@ -242,7 +242,8 @@ namespace FTM.Media.Views.Internal
 
                             _selectedList.Add(this[index]);
                         }
-                    }).ContinueWith(t => RaiseCollectionChanged(),
+                    }, CancellationToken.None, TaskContinuationOptions.None,
+                        TaskScheduler.FromCurrentSynchronizationContext()).ContinueWith(t => RaiseCollectionChanged(),
                         CancellationToken.None,
                         TaskContinuationOptions.None,
                         TaskScheduler.FromCurrentSynchronizationContext());
@@ -280,7 +281,8 @@ namespace FTM.Media.Views.Internal
                     index = Math.Min(Math.Max(index, 0), Count - 1);
 
                     _selectedList.Add(this[index]);
-                }).ContinueWith(t => RaiseCollectionChanged(),
+                }, CancellationToken.None, TaskContinuationOptions.None,
+                    TaskScheduler.FromCurrentSynchronizationContext()).ContinueWith(t => RaiseCollectionChanged(),
                     CancellationToken.None,
                     TaskContinuationOptions.None,
                     TaskScheduler.FromCurrentSynchronizationContext());
