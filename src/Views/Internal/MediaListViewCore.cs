@@ -194,9 +194,6 @@ namespace FTM.Media.Views.Internal
         if (_thumbnailTasks.IsEmpty)
           StartGCAfter(TimeSpan.FromSeconds(2));
 
-        //this cell is not set anymore -> return
-        if (mediaCell.ColumnIndex < 0 || mediaCell.RowIndex < 0 || mediaCell.ColumnIndex >= Columns.Count || mediaCell.RowIndex >= Rows.Count)
-          return;
         UpdateCellImage(mediaCell);
       }, _thumbnailCancellationTokenSource.Token);
 
@@ -235,6 +232,9 @@ namespace FTM.Media.Views.Internal
         return;
       }
 
+      //this cell is not set anymore -> return
+      if (mediaCell.ColumnIndex < 0 || mediaCell.RowIndex < 0 || mediaCell.ColumnIndex >= Columns.Count || mediaCell.RowIndex >= Rows.Count)
+        return;
       InvalidateCell(mediaCell);
     }
 
@@ -392,7 +392,7 @@ namespace FTM.Media.Views.Internal
     protected override void OnCellMouseLeave(DataGridViewCellEventArgs args)
     {
       this._toolTipTimer.Stop();
-      this._toolTip.Hide(this);
+      this._toolTip.Hide(this._toolTipLabel);
       base.OnCellMouseLeave(args);
     }
 
@@ -403,7 +403,7 @@ namespace FTM.Media.Views.Internal
         switch (keys)
         {
           case Keys.Control | Keys.A:
-            this._mediaCollection.SelectAllItems();
+            this._mediaCollection?.SelectAllItems();
             SelectAll();
             break;
 
