@@ -210,11 +210,13 @@ namespace FTM.Media.Views.Internal
         {
             if (args.Button == MouseButtons.Left &&
                 this.draggedItem != null &&
-                this.draggedItem.Item != null)
+                this.draggedItem.Item != null &&
+                (Math.Abs(args.X - this.draggedItem.Location.X) > SystemInformation.DragSize.Width / 2 ||
+                 Math.Abs(args.Y - this.draggedItem.Location.Y) > SystemInformation.DragSize.Height / 2))
             {
                 if (this.AllowDragOut || this.AllowDragMove || this.AllowDragBetween)
                 {
-                    MediaItem mediaItem = GetItemAt(args.Location);
+                    MediaItem mediaItem = this.draggedItem.Item;
                     if (mediaItem != null && mediaItem.Media != null)
                     {
                         // Prepare drag item data as a set of 2-tuples of specific data formats and corresponding data
@@ -370,7 +372,7 @@ namespace FTM.Media.Views.Internal
                 if (args.Data.GetDataPresent(MediaListViewDragDrop.MediaFormat.Name))
                 {
                     string dropTarget = args.Data.GetDataEx(MediaListViewDragDrop.MediaFormat.Name) as string;
-                    if (!String.IsNullOrEmpty(dropTarget))
+                    if (!String.IsNullOrEmpty(dropTarget) && dropTarget != this.OwnerName)
                     {
                         args.Effect = args.AllowedEffect & DragDropEffects.Link; // Consider only relink between containers
 
@@ -378,7 +380,8 @@ namespace FTM.Media.Views.Internal
                         LinkDraggedItems(args.Data);
                     }
 
-                    // Always use Move to move view items
+                    // Otherwise use Move to move view items
+                    else
                     {
                         args.Effect = args.AllowedEffect & DragDropEffects.Move; // Consider only move locally
 
