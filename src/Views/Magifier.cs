@@ -75,8 +75,8 @@ namespace FTM.Media.Views
             // only the portion within the magnifier panel is magified.
             if (isMouseDown)
             {
-                MouseLeft = Control.MousePosition.X;
-                MouseTop = Control.MousePosition.Y;
+                MouseLeft = parentPictureBox.PointToClient(Control.MousePosition).X;
+                MouseTop = parentPictureBox.PointToClient(Control.MousePosition).Y;
                 this.Left = e.X - this.Width / 2;
                 this.Top = e.Y - this.Height / 2;
                 // this will make sure that the OnPaintBackground method is called and the magified image at that particular location is drawn.
@@ -88,8 +88,8 @@ namespace FTM.Media.Views
         {
             // If the mouse goes down the make all other appropriate arrangements. Here they are very simple.
             // Make sure this.Left and this.Top code exists here as well.    
-            MouseLeft = Control.MousePosition.X;
-            MouseTop = Control.MousePosition.Y;
+            MouseLeft = parentPictureBox.PointToClient(Control.MousePosition).X;
+            MouseTop = parentPictureBox.PointToClient(Control.MousePosition).Y;
             this.Left = e.X - this.Width / 2;
             this.Top = e.Y - this.Height / 2;
             isMouseDown = true;
