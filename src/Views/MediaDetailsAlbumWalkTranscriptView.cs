@@ -170,6 +170,8 @@ namespace FTM.Media.Views
 			recognizer.LoadGrammar(new DictationGrammar()); // set up for general dictation
 
 			recognizer.SpeechRecognized += OnSpeechRecognized;
+			// A recognition that ends in silence or rejected speech raises no recognized event.
+			recognizer.RecognizeCompleted += (s, e) => { _buttonStop.Visible = false; _buttonGenerate.Visible = true; };
 
 			recognizer.SetInputToDefaultAudioDevice();
 
