@@ -235,6 +235,7 @@ namespace FTM.Media.Views
         }
 
         contextMenuStrip = value;
+        _mediaControl.ContextMenuStrip = contextMenuStrip;
         ShowContextMenu = true;
       }
     }
