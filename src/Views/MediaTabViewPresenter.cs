@@ -163,7 +163,7 @@ namespace FTM.Media.Views {
 		[EventSubscription("MediaLinkDeleted", ThreadOption.UserInterface)]
 		[EventSubscription("MediaDeleted", ThreadOption.UserInterface)]
 		public async void OnMediaLinkDeleted(object sender, MediaEventArgs args) {
-			if(WorkItem.Status == WorkItemStatus.Active && IsMediaInCurrentFilter(args.Media)) {
+			if(WorkItem.Status == WorkItemStatus.Active) {
 				if(!IsMediaInCurrentFilter(args.Media)) {
 					CurrentFilter = MediaFilter.All;
 				}
