@@ -133,6 +133,8 @@ namespace FTM.Media.Views
           // dialog may have been disposed if user cancelled it (e.g. by pressing ESC)
           if (this.IsDisposed)
           {
+            // Dispose of the newly loaded list, as it will not be used
+            using (t.Status == System.Threading.Tasks.TaskStatus.RanToCompletion ? t.Result as IDisposable : null) {}
             return;
           }
 
