@@ -702,6 +702,7 @@ namespace FTM.Media.Views {
 
         bool DisplayPdf(string fileName) {
             ShowViewer(ViewerType.None);
+            ReleasePdfViewerDocument();
 
             SecureString password = null;
             _filePasswordService?.TryGet(fileName, out password);
@@ -787,6 +788,7 @@ namespace FTM.Media.Views {
                         }
                         canChangeOrientation = _imageViewer.Frames.Count > 1;
                         viewerReady = true;
+                        _isUnknownDocType = false;
                     }
                 }
                 catch {
@@ -917,11 +919,9 @@ namespace FTM.Media.Views {
                             return;
                         }
 
-                        if (DarkRoomPanelContainer != null) {
-                            var replaceMediaCommand = new CommandReplaceMedia(tempFilePath, _presenter.Media);
-                            replaceMediaCommand.Execute();
-                            (command as CommandBoundary)?.Add(replaceMediaCommand);
-                        }
+                        var replaceMediaCommand = new CommandReplaceMedia(tempFilePath, _presenter.Media);
+                        replaceMediaCommand.Execute();
+                        (command as CommandBoundary)?.Add(replaceMediaCommand);
                         FTM.Shared.Controls.ImageProcessing.ImageUtils.RefreshThumbnail(_presenter.Media);
                         MediaCache.UpdateMedia(_presenter.Media);
                         _presenter.MediaObjectContentChanged();
@@ -959,7 +959,7 @@ namespace FTM.Media.Views {
         }
 
         private void SaveImage(string filename) {
-            if (!_isUnknownDocType) {
+            if (_isUnknownDocType) {
                 throw new InvalidOperationException("Unknown document type!");
             }
 
@@ -1284,7 +1284,7 @@ namespace FTM.Media.Views {
 
             if (_imageViewer.IsVisible) {
                 if (_imageViewer.Frames == null) {
-                    _isTextDocType = !_isTextDocType;
+                    _isTextDocType = true;
                 }
                 else {
                     framesCount = _imageViewer.Frames.Count;
@@ -1384,7 +1384,7 @@ namespace FTM.Media.Views {
                                     ApplyMediaChanges(_presenter.Media);
                                 }
                             }
-                            catch { /* ignored */ }
+                            catch (Exception ex) { System.Windows.MessageBox.Show(ex.Message); }
                             finally {
                                 progressDialog.Dispatcher.InvokeAsync(progressDialog.Close);
                             }
@@ -1521,7 +1521,9 @@ namespace FTM.Media.Views {
                     ApplyMediaChanges(media);
                 }
             }
-            catch (Exception) { }
+            catch (Exception ex) {
+                System.Windows.MessageBox.Show(ex.Message);
+            }
         }
 
         void IDarkRoomParent.Cancel() {
