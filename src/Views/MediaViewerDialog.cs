@@ -705,7 +705,7 @@ namespace FTM.Media.Views
                 btnOK.Enabled = enable;
             }
 
-            btnLinks.Enabled = enable;
+            btnLinks.Enabled = enable && EnableUsage;
             buttonCancel.Enabled = enable;
             btnPrint.Enabled = enable;
             buttonHelp.Enabled = enable;
