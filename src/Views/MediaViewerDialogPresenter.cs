@@ -153,8 +153,9 @@ namespace FTM.Media.Views
             {
                 System.Diagnostics.Process.Start(filepath);
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                MessageBox.Show(ex.Message, string.Empty, MessageBoxButtons.OK, MessageBoxIcon.Warning);
             }
         }
 
