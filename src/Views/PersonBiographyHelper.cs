@@ -216,9 +216,10 @@ namespace FTM.Media.Views
 
                 RelationshipFormatInfo formatInfo = new RelationshipFormatInfo();
                 string str = formatInfo.Format("G", marriageRelationship, formatInfo);
-                if (person.Spouse != null)
+                IPerson spouse = marriageRelationship.Primary == person ? marriageRelationship.Secondary : marriageRelationship.Primary;
+                if (spouse != null)
                 {
-                    string spouseName = person.Spouse.Name.ToString();
+                    string spouseName = spouse.Name.ToString();
                     if (!string.IsNullOrEmpty(spouseName))
                     {
                         elementValues.Add(FormattedElementType.Spouse, spouseName);
