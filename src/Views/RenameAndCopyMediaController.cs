@@ -53,7 +53,7 @@ namespace FTM.Media.Views
                             temp.Add(RenameTempFile(mediaFiles[0], dlg.Filename));
                             for (int i = 1; i < mediaFiles.Count; i++)
                             {
-                                temp.Add(RenameTempFile(mediaFiles[i], dlg.Filename + i.ToString()));
+                                temp.Add(RenameTempFile(mediaFiles[i], Path.GetFileNameWithoutExtension(dlg.Filename) + i.ToString() + Path.GetExtension(dlg.Filename)));
                             }
                             mediaFiles = temp;
                         }
