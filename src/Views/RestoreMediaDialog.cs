@@ -153,7 +153,7 @@ namespace FTM.Media.Views
 
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            return this.Media != null ? this.Media.GetHashCode() : 0;
         }
 
         #endregion
