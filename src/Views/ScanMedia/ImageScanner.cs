@@ -103,8 +103,6 @@ namespace FTM.Media.Views.ScanMedia
 					image.SaveFile(tempFile);
 					imageList.Add(tempFile);
 				}
-				// On an exception this is skipped, and the error is left in lastException.
-				ScanComplete();
 			}
 			catch (Exception ex)
 			{
@@ -116,6 +114,8 @@ namespace FTM.Media.Views.ScanMedia
 				FreeObject(image);
 				FreeObject(dialog);
 			}
+			// Raised once, also on an exception, with the error left in lastException.
+			ScanComplete();
 		}
 
 		private void ScanUsingTwain()
