@@ -33,6 +33,7 @@ namespace FTM.Media.Views.ScanMedia
 
         public override void Run()
         {
+            bool startedScan = false;
             try
             {
                 // A Run call made while a scan is active, including one re-entered through
@@ -42,6 +43,7 @@ namespace FTM.Media.Views.ScanMedia
                     using (ImageScanner scanner = new ImageScanner())
                     {
                         isScanning = true;
+                        startedScan = true;
                         scanner.ScanningComplete += 
                             (object sender, EventArgs args) => isScanning = false;
 
@@ -83,7 +85,10 @@ namespace FTM.Media.Views.ScanMedia
             }
             finally
             {
-                isScanning = false;
+                if (startedScan)
+                {
+                    isScanning = false;
+                }
             }
         }
 
