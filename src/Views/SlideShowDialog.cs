@@ -213,7 +213,7 @@ namespace FTM.Media.Views
 
 		protected override bool ProcessCmdKey(ref Message message, Keys keys)
 		{
-			if (keys == Keys.Delete)
+			if (keys == Keys.Delete && !(Control.FromHandle(message.HWnd) is TextBoxBase))
 			{
 				buttonRemove_Click(null, null);
 				return true;
@@ -275,7 +275,7 @@ namespace FTM.Media.Views
 				// Update the duration of the show
 				TimeSpan duration = TimeSpan.FromMilliseconds(this.slidePresenter.Options.Files.Count * this.slidePresenter.Options.Delay);
 				this.labelShowLength.Text = string.Format(Properties.Resources.SlideshowVideoDurationFormat,
-					this.slidePresenter.Options.Files.Count, duration.Minutes, duration.Seconds);
+					this.slidePresenter.Options.Files.Count, (int)duration.TotalMinutes, duration.Seconds);
 
 				this.labelShowLength2.Text = this.labelShowLength.Text;
 
@@ -294,7 +294,7 @@ namespace FTM.Media.Views
                         _lastMedia = new Tuple<string, TimeSpan>(textBoxSoundFile.Text, duration);
                     }
 					this.labelAudioLength.Text = string.Format(Properties.Resources.SlideshowAudioDurationFormat,
-						1, duration.Minutes, duration.Seconds);
+						1, (int)duration.TotalMinutes, duration.Seconds);
 					this.labelAudioLength2.Text = this.labelAudioLength.Text;
 				}
 				this.labelAudioInfo.Visible = hasAudio;
