@@ -335,7 +335,7 @@ namespace FTM.Media.Views.Slideshow
         IntPtr sourceStream, ref AVICompressOptions options, IntPtr clsidHandler);
 
         [DllImport("ntdll.dll", CallingConvention = CallingConvention.Cdecl)]
-        private static extern int memcpy(int destination, int source, int count);
+        private static extern int memcpy(IntPtr destination, IntPtr source, int count);
 
         [DllImport("kernel32.dll", SetLastError = true)]
         private static extern bool GetDiskFreeSpaceEx(string directory,
@@ -366,6 +366,10 @@ namespace FTM.Media.Views.Slideshow
         /// Index of the next frame to write; it advances by one with each successful AddFrame.
         /// </summary>
         private int currentPosition;
+        /// <summary>
+        /// True between the AVIFileInit call in CreateStream and the matching AVIFileExit in Dispose.
+        /// </summary>
+        private bool libraryInitialized;
 
         /// <summary>
         /// Create the stream.
@@ -374,6 +378,7 @@ namespace FTM.Media.Views.Slideshow
         {
             // init library
             AVIFileInit();
+            this.libraryInitialized = true;
             // retrieve the picture size
             this.frameSize = Options.GetMovieSize();
             this.currentPosition = 0;
@@ -532,7 +537,11 @@ namespace FTM.Media.Views.Slideshow
             }
 
             // Balances the AVIFileInit call made in CreateStream.
-            AVIFileExit();
+            if (this.libraryInitialized)
+            {
+                AVIFileExit();
+                this.libraryInitialized = false;
+            }
 
         }
 
@@ -567,8 +576,8 @@ namespace FTM.Media.Views.Slideshow
                 int imageStride = bitmapData.Stride;
 
                 // array indices
-                int srcStart = bitmapData.Scan0.ToInt32() + imageStride * (this.frameSize.Height - 1);
-                int dst = this.copyBuffer.ToInt32();
+                long srcStart = bitmapData.Scan0.ToInt64() + (long)imageStride * (this.frameSize.Height - 1);
+                long dst = this.copyBuffer.ToInt64();
 
                 // Rows are copied in reverse order, with srcStart starting at the bitmap's last
                 // row. For a height of 480, row 479 lands first in copyBuffer and row 0 last,
@@ -577,7 +586,7 @@ namespace FTM.Media.Views.Slideshow
                 {
                     // GDI+ also pads 24-bit rows to 4 bytes, so lineStride equals the locked
                     // stride for this width and each row fills its whole slot.
-                    memcpy(dst, srcStart, this.lineStride);
+                    memcpy(new IntPtr(dst), new IntPtr(srcStart), this.lineStride);
                     dst += this.lineStride;
                     srcStart -= imageStride;
                 }
