@@ -145,7 +145,7 @@ namespace FTM.Media.Views.Slideshow {
             get {
                 // A relative path is resolved against the process's current directory and stored
                 // back, so later reads return the same full path.
-                if (!Path.IsPathRooted(this.audioFile)) {
+                if (!string.IsNullOrEmpty(this.audioFile) && !Path.IsPathRooted(this.audioFile)) {
                     this.audioFile = Path.GetFullPath(this.audioFile);
                 }
 
@@ -218,7 +218,7 @@ namespace FTM.Media.Views.Slideshow {
         internal string Output {
             get {
                 // Should always have a rooted path
-                if (!Path.IsPathRooted(this.outputFile)) {
+                if (!string.IsNullOrEmpty(this.outputFile) && !Path.IsPathRooted(this.outputFile)) {
                     this.outputFile = Path.GetFullPath(this.outputFile);
                 }
 
