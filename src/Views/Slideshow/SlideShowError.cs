@@ -39,7 +39,7 @@ namespace FTM.Media.Views.Slideshow {
 
         /// <summary>
         /// The default is a generic error box with OK. FileTooBig asks a Yes/No question, so the
-        /// caller can branch on the returned DialogResult. LowDiskSpace shows OK with a question
+        /// caller can branch on the returned DialogResult. LowDiskSpace shows OK with a warning
         /// icon.
         /// </summary>
         internal DialogResult ShowMessageForError() {
@@ -57,7 +57,7 @@ namespace FTM.Media.Views.Slideshow {
                 title = Resources.SlideshowLowDiskSpaceTitle;
                 message = Resources.SlideshowLowDiskSpace;
                 buttons = MessageBoxButtons.OK;
-                icon = MessageBoxIcon.Question;
+                icon = MessageBoxIcon.Warning;
             }
 
             // The exception's own message is appended below the localized text only while a
