@@ -399,6 +399,10 @@ namespace FTM.Media.Views
                                 MediaEncoder.AddFrameVideoExport( (Bitmap)img, this.Options );
                                 success = true;
                             }
+                            catch ( VideoExportException )
+                            {
+                                throw;
+                            }
                             catch
                             {
                                 this.BadImages.Add( media.Filename );
