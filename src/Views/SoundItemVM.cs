@@ -269,8 +269,9 @@ namespace FTM.Media.Views
     public void SetAudioFile(string audioFilePath)
     {
       // The path is stored even when the file is missing. MPEG4Info is read only for an existing
-      // file, and a failed read leaves the previous MPEG4Info in place.
+      // file; a missing file or a failed read leaves it null.
       this.AudioFilePath = audioFilePath;
+      MPEG4Info = null;
 
       try
       {
