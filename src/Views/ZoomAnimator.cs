@@ -263,7 +263,8 @@ namespace FTM.Media.Views
       // A previous BeginAsync that is still waiting is released before its source is replaced.
       _delayCts?.Cancel();
       _delayCts?.Dispose();
-      _delayCts = new CancellationTokenSource();
+      var cts = new CancellationTokenSource();
+      _delayCts = cts;
       State = ZoomAnimatorState.Began;
       _storyboard.Begin();
       using (token.Register(() =>
@@ -289,8 +290,11 @@ namespace FTM.Media.Views
         finally
         {
           // Stop ignores the Completed and Stopped states, so a zoom that ran to its end is left
-          // as it ended.
-          Stop();
+          // as it ended. A call replaced by a newer BeginAsync leaves the newer zoom running.
+          if (_delayCts == cts || _delayCts == null)
+          {
+            Stop();
+          }
         }
       }
     }
