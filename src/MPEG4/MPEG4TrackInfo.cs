@@ -111,11 +111,21 @@ namespace MPEG4
 
             boxLength -= 8;
 
-            r.SkipBytes(20);
-            boxLength -= 20;
-            
-            uint trackDuration = r.ReadUInt32();
+            uint versionAndFlags = r.ReadUInt32();
             boxLength -= 4;
+
+            bool isVersion1 = (versionAndFlags >> 24) == 1;
+            long headerLength = isVersion1 ? 24 : 16;
+            r.SkipBytes(headerLength);
+            boxLength -= headerLength;
+            
+            ulong trackDuration = r.ReadUInt32();
+            boxLength -= 4;
+            if (isVersion1)
+            {
+                trackDuration = (trackDuration << 32) | r.ReadUInt32();
+                boxLength -= 4;
+            }
             
             if (movieTimeScale > 0)
             {
