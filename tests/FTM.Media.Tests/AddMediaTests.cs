@@ -5,6 +5,7 @@ using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using FTM.Media.Views;
+using ICSharpCode.SharpZipLib.Zip;
 using Xunit;
 
 namespace FTM.Media.Tests
@@ -55,6 +56,33 @@ namespace FTM.Media.Tests
                 Assert.All(linked.Where(m => m.Filename.StartsWith(outside)), m => Assert.Equal(new[] { "Events", "Reunion" }, m.Categories));
                 Assert.Equal(portrait.Categories, linked.First(m => m.ID == portrait.ID).Categories);
                 Assert.Contains("Reunion", reopened.GetCategories());
+            }
+        }
+
+        [Fact]
+        public void TwoAlbumsSideBySide_EachStoryIsAddedOnce()
+        {
+            using (var tree = new TestTree())
+            {
+                var john = tree.Person("John Smith");
+                var list = TestTree.ListOf(tree.ShowTab(john));
+                var albums = new List<string>();
+                foreach (var name in new[] { "lake", "beach" })
+                {
+                    var story = Directory.CreateDirectory(Path.Combine(tree.Folder, "albums", name)).FullName;
+                    File.WriteAllText(Path.Combine(story, name + ".tap"), name);
+                    albums.Add(story + ".zip");
+                    new FastZip().CreateZip(story + ".zip", story, false, null);
+                }
+                var count = tree.Data.Media.Count;
+
+                TestTree.OnDialog<CopyAndCategorizeView>(view => ((Button)view.Controls.Find("buttonOK", true)[0]).PerformClick());
+                tree.Root.State["SelectedMediaFiles"] = albums;
+                tree.Host.State["SelectedMediaContainer"] = john;
+                tree.Host.Commands["MediaNewMedia"].Execute();
+                TestTree.Pump(() => list.MediaCollection.Count == 3);
+
+                Assert.Equal(new[] { "beach.tap", "lake.tap" }, tree.Data.Media.GetAll().Skip(count).Select(m => Path.GetFileName(m.Filename)).OrderBy(n => n));
             }
         }
     }

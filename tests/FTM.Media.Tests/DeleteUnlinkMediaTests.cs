@@ -51,6 +51,32 @@ namespace FTM.Media.Tests
         }
 
         [Fact]
+        public void Delete_AnsweredNo_RemovesOnlyTheItemWhoseFileIsMissing()
+        {
+            using (var tree = new TestTree())
+            {
+                var emily = tree.Person("Emily Smith");
+                var list = TestTree.ListOf(tree.ShowTab(emily));
+                var media = Enumerable.Range(0, list.MediaCollection.Count).Select(i => list.MediaCollection[i]).ToList();
+                File.Delete(media[0].Filename);
+
+                TestTree.OnDialog<DeleteFileDialog>(d => d.DialogResult = DialogResult.No);
+                using (new VolatileState(tree.Host.State))
+                {
+                    tree.Host.State["SelectedMedia"] = media;
+                    tree.Host.State["SelectedMediaContainer"] = emily;
+                    tree.Root.Commands["MediaDeleteMedia"].Execute();
+                }
+
+                TestTree.Pump(() => list.MediaCollection.Count == 1);
+                Assert.Equal(new[] { (int)media[1].ID }, Ids(Enumerable.Range(0, list.MediaCollection.Count).Select(i => list.MediaCollection[i])));
+                Assert.Null(tree.Data.Media.Get(media[0].ID));
+                Assert.NotNull(tree.Data.Media.Get(media[1].ID));
+                Assert.True(File.Exists(media[1].Filename));
+            }
+        }
+
+        [Fact]
         public void UnlinkAll_PersonAndFactLinks_LeavesTheRecordInTheTree()
         {
             using (var tree = new TestTree())
