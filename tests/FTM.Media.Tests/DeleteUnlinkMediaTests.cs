@@ -127,5 +127,49 @@ namespace FTM.Media.Tests
                 Assert.NotNull(tree.Data.Media.Get((MediaID)2));
             }
         }
+
+        [Fact]
+        public void Delete_AShownPhotoWithAStory_UnderThePhotosFilter_TheListDropsThePhoto()
+        {
+            using (var tree = new TestTree())
+            {
+                var emily = tree.Person("Emily Smith");
+                var tab = tree.ShowTab(emily);
+                var list = TestTree.ListOf(tab);
+                ((ToolStrip)tab.Controls.Find("toolStrip", true)[0]).Items["buttonPhotos"].PerformClick();
+                TestTree.Pump(() => false, 500);
+                Assert.Equal(new[] { "Emily, school portrait" }, BrowseMediaTests.Captions(list));
+                TestTree.OnDialog<DeleteFileDialog>(d => { d.DeleteFiles = false; d.DialogResult = DialogResult.Yes; });
+                using (new VolatileState(tree.Host.State))
+                {
+                    tree.Host.State["SelectedMedia"] = new List<IMedia> { tree.Data.Media.Get((MediaID)2), tree.Data.Media.Get((MediaID)4) };
+                    tree.Host.State["SelectedMediaContainer"] = emily;
+                    tree.Root.Commands["MediaDeleteMedia"].Execute();
+                }
+
+                TestTree.Pump(() => !BrowseMediaTests.Captions(list).Contains("Emily, school portrait"));
+                Assert.DoesNotContain("Emily, school portrait", BrowseMediaTests.Captions(list));
+            }
+        }
+
+        [Fact]
+        public void Delete_InTheWholeTreeTab_TheListDropsIt()
+        {
+            using (var tree = new TestTree())
+            {
+                var list = TestTree.ListOf(tree.ShowTab(tree.Data));
+                var before = list.MediaCollection.Count;
+                TestTree.OnDialog<DeleteFileDialog>(d => { d.DeleteFiles = false; d.DialogResult = DialogResult.Yes; });
+                using (new VolatileState(tree.Host.State))
+                {
+                    tree.Host.State["SelectedMedia"] = new List<IMedia> { list.MediaCollection[0] };
+                    tree.Host.State["SelectedMediaContainer"] = tree.Data;
+                    tree.Root.Commands["MediaDeleteMedia"].Execute();
+                }
+
+                TestTree.Pump(() => list.MediaCollection.Count == before - 1);
+                Assert.Equal(before - 1, list.MediaCollection.Count);
+            }
+        }
     }
 }

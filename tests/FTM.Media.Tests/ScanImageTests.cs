@@ -6,6 +6,8 @@ using FTM.Media.Views;
 using FTM.Media.Views.ScanMedia;
 using FTM.Shared;
 using Xunit;
+using System.Collections.Generic;
+using Microsoft.Practices.SmartClient.Library;
 
 namespace FTM.Media.Tests
 {
@@ -85,6 +87,26 @@ namespace FTM.Media.Tests
                 Assert.False(ScannerController.IsScanning);
                 Assert.Equal(before, tree.Reopen().Media.GetAll().Count);
             });
+        }
+
+        [Fact]
+        public void RenameTwoFiles_ToADottedName_GivesEachItsOwnNumberedName()
+        {
+            using (var tree = new TestTree())
+            {
+                var scans = Directory.CreateDirectory(Path.Combine(tree.Folder, "scans")).FullName;
+                var files = new List<string> { Path.Combine(scans, "a.jpg"), Path.Combine(scans, "b.jpg") };
+                File.Copy(Path.Combine(tree.Folder, "media", "emily-portrait.jpg"), files[0]);
+                File.Copy(Path.Combine(tree.Folder, "media", "birth-record-page.jpg"), files[1]);
+                var item = tree.Host.WorkItems.AddNew<ControlledWorkItem<RenameAndCopyMediaController>>();
+                item.State["SelectedMediaFiles"] = files;
+                TestTree.OnDialog<RenameAndCategorizeView>(d => { d.Filename = "Picnic.summer"; d.AcceptButton.PerformClick(); });
+                item.Run();
+                var copied = (IList<string>)item.State["SelectedMediaFiles"];
+                item.Terminate();
+                Assert.Equal(new[] { "Picnic.jpg", "Picnic1.jpg" }, copied.Select(Path.GetFileName));
+                Assert.All(copied, f => Assert.True(File.Exists(f)));
+            }
         }
     }
 }
