@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
+using FTM.Media.Views;
 using TaldaTor.Shared.Interfaces;
 using Xunit;
 
@@ -56,6 +57,27 @@ namespace FTM.Media.Tests
                 var cell = ((DataGridView)grid).GetCellDisplayRectangle(1, 0, false);
                 Invoke(grid, typeof(Control), "OnMouseDown", new MouseEventArgs(MouseButtons.Left, 1, cell.X + 5, cell.Y + 5, 0));
                 Assert.Equal(new[] { list.MediaCollection[1] }, (IList<IMedia>)tree.Root.State["SelectedMedia"]);
+            }
+        }
+
+        [Fact]
+        public void FindMedia_Reopened_SelectsTheSavedListEntry()
+        {
+            using (var tree = new TestTree())
+            {
+                tree.ShowTab(tree.Data);
+                tree.Root.State["MediaViewByObject"] = (int)MediaListFilterType.MediaCategory;
+                tree.Root.State["SelectedCategories"] = 2;
+                int[] selected = null;
+                TestTree.OnDialog(f => f.Controls.OfType<FindMediaDialog>().Any(), f =>
+                {
+                    var list = (ListView)f.Controls.Find("lstLists", true)[0];
+                    TestTree.Pump(() => false, 1500);
+                    selected = list.SelectedIndices.Cast<int>().ToArray();
+                    f.Close();
+                });
+                tree.Root.Commands["MediaFindMedia"].Execute();
+                Assert.Equal(new[] { 2 }, selected);
             }
         }
     }

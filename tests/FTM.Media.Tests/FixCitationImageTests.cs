@@ -1,6 +1,8 @@
+using System;
 using System.Linq;
 using System.Windows.Forms;
 using FTM.Media.Views;
+using FTM.Services;
 using Xunit;
 
 namespace FTM.Media.Tests
@@ -33,6 +35,31 @@ namespace FTM.Media.Tests
                 Assert.Equal(FTM.Shared.GlobalStrings.NoImagesToDownload, report);
                 Assert.True(dialog.IsDisposed);
                 Assert.Equal(media, citation.Media.Count);
+            }
+        }
+
+        private class HalfAnsweringLocator : ILocatorService
+        {
+            private int _calls;
+            public void GetEndpoints(Location location, byte[] request, Action<bool, Endpoint[]> callback)
+            {
+                if (_calls++ == 0) callback(false, null);
+                else callback(true, new[] { new Endpoint("url-11", "GET", "image") });
+            }
+        }
+
+        [Fact]
+        public void GetUrlsChunked_AFailedChunk_KeepsLaterEndpointsWithTheirPids()
+        {
+            using (var tree = new TestTree())
+            {
+                tree.Root.Services.Remove<ILocatorService>();
+                tree.Root.Services.Add<ILocatorService>(new HalfAnsweringLocator());
+                var presenter = tree.Host.Items.AddNew<FixMediaDialogPresenter>();
+                var pids = Enumerable.Range(0, 12).Select(i => "pid-" + i).ToList();
+                var urls = presenter.GetUrlsChunked(pids);
+                Assert.Equal(pids.Count, urls.Length);
+                Assert.Equal("url-11", urls[11]?.Location);
             }
         }
     }

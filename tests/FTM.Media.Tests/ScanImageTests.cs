@@ -1,13 +1,13 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using FTM.Media.Views;
 using FTM.Media.Views.ScanMedia;
 using FTM.Shared;
-using Xunit;
-using System.Collections.Generic;
 using Microsoft.Practices.SmartClient.Library;
+using Xunit;
 
 namespace FTM.Media.Tests
 {

@@ -1,11 +1,11 @@
+using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using FTM.Media.Views;
-using Xunit;
-using System.Collections.Generic;
 using TaldaTor.Shared.Interfaces;
+using Xunit;
 
 namespace FTM.Media.Tests
 {

@@ -33,5 +33,17 @@ namespace FTM.Media.Tests
                 Assert.Empty(Directory.GetFiles(Path.Combine(tree.Folder, "media"), "*.ftms"));
             }
         }
+
+        [Fact]
+        public void Timeline_LabelsADaughterAsDaughter()
+        {
+            using (var tree = new TestTree())
+            {
+                tree.Data.CurrentPerson = tree.Person("John Smith").ID;
+                var panel = tree.Host.Items.AddNew<InsertTimelinePanel>();
+                var emily = panel.GetFamilyList().Single(t => t.Person == tree.Person("Emily Smith"));
+                Assert.Equal("Daughter", emily.Relation);
+            }
+        }
     }
 }
