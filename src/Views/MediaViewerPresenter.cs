@@ -21,7 +21,7 @@ using MyFamily.Shared.Interfaces;
 
 namespace FTM.Media.Views
 {
-    #region MediaViewerRMXPresenter
+    #region MediaViewerPresenter
 
     public class MediaViewerPresenter : Presenter<IMediaViewer>
     {
