@@ -186,41 +186,41 @@ namespace FTM.Media.Views
                 cbxViewBy.SelectedIndex = viewByObject;
                 _refreshTask?.ContinueWith(t =>
                 {
-                string objectValue = _dialogPresenter.GetObjectValue(_dialogPresenter.SelectedObject);
-                int index = 0;
-                if (int.TryParse(objectValue, out index) && index >= 0 && index < lstLists.Items.Count)
-                {
-                    lstLists.Items[index].Selected = true;
-                }
-                else if (!string.IsNullOrEmpty(objectValue))
-                {
-                    for (int i = 0; i < lstLists.VirtualListSize; i++)
+                    string objectValue = _dialogPresenter.GetObjectValue(_dialogPresenter.SelectedObject);
+                    int index = 0;
+                    if (int.TryParse(objectValue, out index) && index >= 0 && index < lstLists.Items.Count)
                     {
-                        if (string.Equals(lstLists.Items[i].Text, objectValue))
+                        lstLists.Items[index].Selected = true;
+                    }
+                    else if (!string.IsNullOrEmpty(objectValue))
+                    {
+                        for (int i = 0; i < lstLists.VirtualListSize; i++)
                         {
-                            lstLists.Items[i].Selected = true;
-                            break;
+                            if (string.Equals(lstLists.Items[i].Text, objectValue))
+                            {
+                                lstLists.Items[i].Selected = true;
+                                break;
+                            }
                         }
                     }
-                }
-                else
-                {
-                    if (lstLists.Items.Count > 0)
+                    else
                     {
-                        if (cbxViewBy.SelectedIndex == 0)
+                        if (lstLists.Items.Count > 0)
                         {
-                            lstLists.Items[0].Selected = true;
-                        }
-                        else if (cbxViewBy.SelectedIndex == 1)
-                        {
-                            lstLists.Items[lstLists.Items.Count - 1].Selected = true;
-                        }
-                        else if (SelectedPerson == null)
-                        {
-                            lstLists.Items[0].Selected = true;
+                            if (cbxViewBy.SelectedIndex == 0)
+                            {
+                                lstLists.Items[0].Selected = true;
+                            }
+                            else if (cbxViewBy.SelectedIndex == 1)
+                            {
+                                lstLists.Items[lstLists.Items.Count - 1].Selected = true;
+                            }
+                            else if (SelectedPerson == null)
+                            {
+                                lstLists.Items[0].Selected = true;
+                            }
                         }
                     }
-                }
                 }, CancellationToken.None, TaskContinuationOptions.OnlyOnRanToCompletion, TaskScheduler.FromCurrentSynchronizationContext());
             }
 
