@@ -207,11 +207,11 @@ namespace FTM.Media.Views
                     {
                         if (lstLists.Items.Count > 0)
                         {
-                            if (cbxViewBy.SelectedIndex == 0)
+                            if (cbxViewBy.SelectedIndex == (int)MediaListFilterType.All)
                             {
                                 lstLists.Items[0].Selected = true;
                             }
-                            else if (cbxViewBy.SelectedIndex == 1)
+                            else if (cbxViewBy.SelectedIndex == (int)MediaListFilterType.MediaCategory)
                             {
                                 lstLists.Items[lstLists.Items.Count - 1].Selected = true;
                             }
