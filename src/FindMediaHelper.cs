@@ -294,7 +294,7 @@ namespace FTM.Media
             IMedia archiveFile = null;
             // The lookup uses the full path as given, unlike IsMediaInDatabase, which matches by
             // file name only.
-            IDataService dataSource = workItem.Services.Get<IDataService>() as IDataService;
+            IDataService dataSource = workItem.Services.Get<IDataService>();
 
             // Check if the file exists in database
             archiveFile = dataSource.Media.GetMediaByFileName(fileName, false);
@@ -311,7 +311,7 @@ namespace FTM.Media
         {
             bool replaceFileName = false;
             IMedia archiveFile = null;
-            IDataService dataSource = workItem.Services.Get<IDataService>() as IDataService;
+            IDataService dataSource = workItem.Services.Get<IDataService>();
             IFtmMediaManager mediaManager = dataSource.Media as IFtmMediaManager;
 
             // Check if the file exists in database

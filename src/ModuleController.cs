@@ -373,7 +373,7 @@ namespace FTM.Media
             var activeWorkItem =
                 (WorkItem)((WorkItemActivationService)WorkItem.Services.Get<IWorkItemActivationService>()).ActiveWorkItem;
 
-            var sideshow = (WorkItem)activeWorkItem.WorkItems.AddNew<ControlledWorkItem<SlideShowController>>();
+            var sideshow = activeWorkItem.WorkItems.AddNew<ControlledWorkItem<SlideShowController>>();
             sideshow.Run();
             sideshow.Terminate();
         }
@@ -483,7 +483,7 @@ namespace FTM.Media
             WorkItem controller;
 
             activeWorkItem = (WorkItem)((WorkItemActivationService)WorkItem.Services.Get<IWorkItemActivationService>()).ActiveWorkItem;
-            controller = (WorkItem)activeWorkItem.WorkItems.AddNew<ControlledWorkItem<RestoreMediaDialogController>>();
+            controller = activeWorkItem.WorkItems.AddNew<ControlledWorkItem<RestoreMediaDialogController>>();
             controller.Run();
             controller.Terminate();
         }

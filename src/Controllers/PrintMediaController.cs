@@ -104,8 +104,8 @@ namespace FTM.Media.Controllers
 				// Scale, aspec-preserving, then center the image
 				Rectangle marginConstrainedBounds = args.PageBounds;
 				marginConstrainedBounds.Inflate(-20, -20);
-                Rectangle scaledBounds = Shared.Controls.ImageProcessing.ImageUtils.GetScaledRectangle((Image) printMedia, marginConstrainedBounds);
-                args.Graphics.DrawImage((Image)printMedia, scaledBounds);
+                Rectangle scaledBounds = Shared.Controls.ImageProcessing.ImageUtils.GetScaledRectangle(printMedia, marginConstrainedBounds);
+                args.Graphics.DrawImage(printMedia, scaledBounds);
             }
 		}
 

@@ -748,7 +748,7 @@ namespace FTM.Media.Views
         /// </summary>
         internal void CopyMedia()
         {
-            Command cmd = (Command)WorkItem.Commands["MediaCopyMedia"];
+            Command cmd = WorkItem.Commands["MediaCopyMedia"];
             cmd.Execute();
         }
 
@@ -769,7 +769,7 @@ namespace FTM.Media.Views
         {
             InstrumentationTracer.TraceEvent(TraceEventType.Information, 3, "Media.FindMissing", null);
 
-            Command cmd = (Command)WorkItem.Commands["MediaFindMissingMedia"];
+            Command cmd = WorkItem.Commands["MediaFindMissingMedia"];
             cmd.Execute();
         }
 
@@ -787,7 +787,7 @@ namespace FTM.Media.Views
         /// </summary>
         internal void RefreshThumbnails()
         {
-            Command cmd = (Command)WorkItem.Commands["MediaRefreshThumbnail"];
+            Command cmd = WorkItem.Commands["MediaRefreshThumbnail"];
             cmd.Execute();
 
             View.RefreshView();

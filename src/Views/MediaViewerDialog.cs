@@ -515,7 +515,7 @@ namespace FTM.Media.Views
             {
                 for (int j = _mediaChanges.Count - 1; j >= 0; j--)
                 {
-                    FTMCommand cmd = (FTMCommand)_mediaChanges[j];
+                    FTMCommand cmd = _mediaChanges[j];
                     try
                     {
                         cmd.Unexecute();

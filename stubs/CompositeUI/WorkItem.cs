@@ -324,7 +324,7 @@ namespace Microsoft.Practices.CompositeUI
 
         public T Add<T>(T item)
         {
-            return (T)Add((object)item, null);
+            return (T)Add(item, null);
         }
 
         public object Add(object item, string id)
