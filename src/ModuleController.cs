@@ -180,13 +180,13 @@ namespace FTM.Media
             WorkItem activeWorkItem =
                 (WorkItem)((WorkItemActivationService)WorkItem.Services.Get<IWorkItemActivationService>()).ActiveWorkItem;
 
-            var splitController = activeWorkItem.WorkItems.AddNew<ControlledWorkItem<CopyMediaController>>();
-            splitController.State["SelectedMediaFiles"] = activeWorkItem.State["SelectedMediaFiles"];
-            splitController.Run();
+            var copyController = activeWorkItem.WorkItems.AddNew<ControlledWorkItem<CopyMediaController>>();
+            copyController.State["SelectedMediaFiles"] = activeWorkItem.State["SelectedMediaFiles"];
+            copyController.Run();
 
-            activeWorkItem.State["SelectedMediaFiles"] = splitController.State["SelectedMediaFiles"];
+            activeWorkItem.State["SelectedMediaFiles"] = copyController.State["SelectedMediaFiles"];
 
-            splitController.Terminate();
+            copyController.Terminate();
         }
 
         [CommandHandler("MediaDeleteMedia")]
@@ -373,9 +373,9 @@ namespace FTM.Media
             var activeWorkItem =
                 (WorkItem)((WorkItemActivationService)WorkItem.Services.Get<IWorkItemActivationService>()).ActiveWorkItem;
 
-            var sideshow = activeWorkItem.WorkItems.AddNew<ControlledWorkItem<SlideShowController>>();
-            sideshow.Run();
-            sideshow.Terminate();
+            var slideshow = activeWorkItem.WorkItems.AddNew<ControlledWorkItem<SlideShowController>>();
+            slideshow.Run();
+            slideshow.Terminate();
         }
 
         [CommandHandler("MediaRenameFile")]
@@ -384,10 +384,10 @@ namespace FTM.Media
             var activeWorkItem =
                 (WorkItem)((WorkItemActivationService)WorkItem.Services.Get<IWorkItemActivationService>()).ActiveWorkItem;
 
-            var splitController = activeWorkItem.WorkItems.AddNew<ControlledWorkItem<RenameMediaController>>();
-            splitController.State["SelectedMedia"] = activeWorkItem.State["SelectedMedia"];
-            splitController.Run();
-            splitController.Terminate();
+            var renameController = activeWorkItem.WorkItems.AddNew<ControlledWorkItem<RenameMediaController>>();
+            renameController.State["SelectedMedia"] = activeWorkItem.State["SelectedMedia"];
+            renameController.Run();
+            renameController.Terminate();
         }
 
         [CommandHandler("MediaPrintMedia")]
