@@ -213,13 +213,8 @@ namespace MPEG4
             _movieTimeScale = r.ReadUInt32();
             boxLength -= 4;
             
-            ulong movieDuration = r.ReadUInt32();
-            boxLength -= 4;
-            if (isVersion1)
-            {
-                movieDuration = (movieDuration << 32) | r.ReadUInt32();
-                boxLength -= 4;
-            }
+            ulong movieDuration = isVersion1 ? r.ReadUInt64() : r.ReadUInt32();
+            boxLength -= isVersion1 ? 8 : 4;
             
             double movieLength = (double)movieDuration / (double)_movieTimeScale;
 

@@ -119,13 +119,8 @@ namespace MPEG4
             r.SkipBytes(headerLength);
             boxLength -= headerLength;
             
-            ulong trackDuration = r.ReadUInt32();
-            boxLength -= 4;
-            if (isVersion1)
-            {
-                trackDuration = (trackDuration << 32) | r.ReadUInt32();
-                boxLength -= 4;
-            }
+            ulong trackDuration = isVersion1 ? r.ReadUInt64() : r.ReadUInt32();
+            boxLength -= isVersion1 ? 8 : 4;
             
             if (movieTimeScale > 0)
             {
