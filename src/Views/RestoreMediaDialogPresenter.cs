@@ -47,7 +47,7 @@ namespace FTM.Media.Views
         private SearchFilesService _searchFilesService;
         /// <summary>
         /// Replaced on every UpdateMissingMediaTask call, after the previous source has been
-        /// cancelled. The running task polls this token once per processed item.
+        /// cancelled. Each task polls the token of its own call once per processed item.
         /// </summary>
         private CancellationTokenSource _updateMissingMediaCancellationToken;
 
@@ -176,6 +176,8 @@ namespace FTM.Media.Views
             // cancellation instead of losing its token.
             CancelUpdateMissingMediaAsunc();
             _updateMissingMediaCancellationToken = new CancellationTokenSource();
+            // Each run keeps the token of its own call, so a later call cannot hand it a fresh one.
+            CancellationToken cancellationToken = _updateMissingMediaCancellationToken.Token;
 
             // The task is only constructed here and nothing runs until the caller starts it. If
             // the token is cancelled before then, the task will not start.
@@ -214,7 +216,7 @@ namespace FTM.Media.Views
 
                                 // Cancellation is polled once per processed item. Breaking here
                                 // still disposes the command scope and restores the setting.
-                                if (_updateMissingMediaCancellationToken.Token.IsCancellationRequested)
+                                if (cancellationToken.IsCancellationRequested)
                                 {
                                     break;
                                 }
@@ -309,7 +311,7 @@ namespace FTM.Media.Views
                         }
                     }
                     FTM.Shared.Settings.Default.CopyMediaFilesDefault = originalCopyMediaFilesDefaultSettingValue;
-                }, _updateMissingMediaCancellationToken.Token);
+                }, cancellationToken);
 
             return task;
         }

@@ -38,6 +38,47 @@ namespace FTM.Media.Tests
         }
 
         [Fact]
+        public void FindMissingMedia_FinishedAgainDuringARun_StopsTheEarlierRun()
+        {
+            using (var tree = new TestTree())
+            {
+                var folder = Path.Combine(tree.Folder, "moved");
+                Directory.CreateDirectory(folder);
+                foreach (var name in new[] { "emily-portrait.jpg", "john-and-mary-wedding.jpg" })
+                {
+                    File.Move(Path.Combine(tree.Folder, "media", name), Path.Combine(folder, name));
+                }
+                tree.ShowTab(tree.Data);
+
+                var relinked = 0;
+                TestTree.OnDialog(f => f.Controls.OfType<RestoreMediaDialog>().Any(), f => f.BeginInvoke((MethodInvoker)(() =>
+                {
+                    foreach (var item in f.Controls.OfType<RestoreMediaDialog>().First().ItemCollection)
+                    {
+                        item.UpdateLocation(Path.Combine(folder, item.FileName));
+                        item.Selected = true;
+                        item.CopyType = MediaCopyType.Link;
+                    }
+                    // Finish pressed again after the first item starts a second run.
+                    var presenter = tree.Host.WorkItems.Last().Items.FindByType<RestoreMediaDialogPresenter>().First();
+                    var run = presenter.UpdateMissingMediaTask((file, progress, label) =>
+                    {
+                        if (relinked++ == 0)
+                        {
+                            presenter.UpdateMissingMediaTask(null);
+                        }
+                    });
+                    run.Start();
+                    TestTree.Pump(() => run.IsCompleted);
+                    ((Button)f.Controls.Find("buttonFinish", true)[0]).PerformClick();
+                })));
+                tree.Root.Commands["MediaFindMissingMedia"].Execute();
+
+                Assert.Equal(1, relinked);
+            }
+        }
+
+        [Fact]
         public void FindMissingMedia_WithNothingMissing_SaysSoAndOpensNoDialog()
         {
             using (var tree = new TestTree())
