@@ -18,6 +18,10 @@ namespace FTM.Media.Tests
                 Directory.CreateDirectory(Path.GetDirectoryName(moved));
                 File.Move(Path.Combine(tree.Folder, "media", "emily-portrait.jpg"), moved);
                 tree.ShowTab(tree.Data);
+                // The list stops asking for the missing file's thumbnail once it has the missing mark.
+                var missing = ((IMediaContainer)tree.Data).Media.GetAll(true).First(m => m.Caption == "Emily, school portrait");
+                TestTree.Pump(() => missing.Thumbnail != null);
+                Assert.NotNull(missing.Thumbnail);
 
                 string[] listed = null;
                 TestTree.OnDialog(f => f.Controls.OfType<RestoreMediaDialog>().Any(), f => f.BeginInvoke((MethodInvoker)(() =>

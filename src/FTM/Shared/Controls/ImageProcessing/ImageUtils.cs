@@ -81,7 +81,7 @@ namespace FTM.Shared.Controls.ImageProcessing
             }
             if (!File.Exists(media.Filename))
             {
-                return media.Thumbnail == null ? null : MarkAsMissing(media.Thumbnail);
+                return MarkAsMissing(media.Thumbnail);
             }
             var thumb = CreateThumbnail(media.Filename) ?? GetMediaIcon(media, true);
             if (thumb != null)
