@@ -198,6 +198,8 @@ namespace FTM.Media.Views
         {
             _mediaPlayer.Stop();
             _fakePlayingStopwatch.Reset();
+            // Ends the play wait, so an awaited Play completes and its timeline and fake loops stop.
+            _playWaitCts?.Cancel();
 
             if (State.HasFlag(SoundPlayerState.Failed))
             {
